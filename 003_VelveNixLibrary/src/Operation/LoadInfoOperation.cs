@@ -59,5 +59,10 @@ namespace VelveNix.Library.Operation
             }
             _loadComplete.Invoke(this);
         }
+
+        public void Load(Uri loadUrl, Action<OperationArgs> complete)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

@@ -1,0 +1,309 @@
+// The phone stand-in's own controls (no such type on a phone): what the host and the tests use to
+// play the OS and the user. It starts an application as the phone does, runs the UI thread, writes
+// what the phone would show (message boxes, toasts, launchers) to standard output, answers message
+// boxes, sets the reported network type, and raises the user's taps, clicks, keys and swipes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using System.Windows.Media;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+using Microsoft.Phone.Net.NetworkInformation;
+
+namespace PhoneStandIn
+{
+    public static class Emulator
+    {
+        static readonly object gate = new object();
+        static readonly List<string> shown = new List<string>();
+        static readonly Queue<MessageBoxResult> answers = new Queue<MessageBoxResult>();
+
+        /// <summary>Where what the phone shows is written; standard output unless changed.</summary>
+        public static TextWriter Output { get; set; } = Console.Out;
+
+        /// <summary>The network type the phone reports (WiFi unless a test sets another).</summary>
+        public static NetworkInterfaceType NetworkType { get; set; } = NetworkInterfaceType.Wireless80211;
+
+        /// <summary>The exception that ended the application, once one has.</summary>
+        public static Exception Terminated { get; private set; }
+
+        /// <summary>Everything shown so far, each as "Kind: text".</summary>
+        public static IList<string> Shown
+        {
+            get { lock (gate) { return shown.ToList(); } }
+        }
+
+        public static PhoneApplicationFrame Frame
+        {
+            get { return PhoneApplicationFrame.Root; }
+        }
+
+        internal static void Show(string kind, string text)
+        {
+            string line = kind + ": " + text;
+            lock (gate)
+            {
+                shown.Add(line);
+            }
+            Output.WriteLine(line);
+        }
+
+        /// <summary>The next message box is answered with this instead of OK.</summary>
+        public static void AnswerNextMessageBox(MessageBoxResult result)
+        {
+            lock (gate)
+            {
+                answers.Enqueue(result);
+            }
+        }
+
+        internal static MessageBoxResult AnswerMessageBox(MessageBoxButton button)
+        {
+            lock (gate)
+            {
+                return answers.Count > 0 ? answers.Dequeue() : MessageBoxResult.OK;
+            }
+        }
+
+        /// <summary>An exception no code caught: the application may handle it, else it ends.</summary>
+        internal static void Unhandled(Exception ex)
+        {
+            var app = Application.Current;
+            if (app != null && Terminated == null && app.RaiseUnhandledException(ex))
+            {
+                return;
+            }
+            if (Terminated == null)
+            {
+                Terminated = ex;
+                Show("Ended", ex.GetType().Name + (string.IsNullOrEmpty(ex.Message) ? "" : " " + ex.Message));
+            }
+        }
+
+        /// <summary>Forgets the last application: tiles, scheduled tasks, settings, state and answers.</summary>
+        public static void Reset()
+        {
+            Ui(() =>
+            {
+                Application.Current = null;
+                PhoneApplicationFrame.Root = null;
+                PhoneApplicationService.Current = null;
+                System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings.Clear();
+                ShellTile.Reset();
+                Microsoft.Phone.Scheduler.ScheduledActionService.Reset();
+                Microsoft.Phone.BackgroundTransfer.BackgroundTransferService.Reset();
+            });
+            lock (gate)
+            {
+                shown.Clear();
+                answers.Clear();
+            }
+            Terminated = null;
+            NetworkType = NetworkInterfaceType.Wireless80211;
+        }
+
+        /// <summary>Creates the application as the phone does and raises Launching (or Activated).</summary>
+        public static Application StartApplication(Type applicationType)
+        {
+            return Ui(() =>
+            {
+                var app = (Application)Activator.CreateInstance(applicationType);
+                AsUser(() => PhoneApplicationService.Current.RaiseLaunching());
+                return app;
+            });
+        }
+
+        /// <summary>The user leaves the app (Start button): the page is left, then Deactivated.</summary>
+        public static void Deactivate()
+        {
+            AsUser(() =>
+            {
+                Frame.Leave();
+                PhoneApplicationService.Current.RaiseDeactivated();
+            });
+        }
+
+        /// <summary>The user returns: Activated, then the page is navigated to again (Back).</summary>
+        public static void Activate(bool instancePreserved)
+        {
+            AsUser(() =>
+            {
+                PhoneApplicationService.Current.RaiseActivated(instancePreserved);
+                Frame.Return();
+            });
+        }
+
+        /// <summary>The app is closed (back out of the first page): Closing is raised.</summary>
+        public static void Close()
+        {
+            AsUser(() => PhoneApplicationService.Current.RaiseClosing());
+        }
+
+        public static void Ui(Action action)
+        {
+            Deployment.Current.Dispatcher.Invoke<object>(() => { action(); return null; });
+        }
+
+        public static T Ui<T>(Func<T> f)
+        {
+            return Deployment.Current.Dispatcher.Invoke(f);
+        }
+
+        /// <summary>Runs code on the UI thread as an input event runs: what escapes is unhandled.</summary>
+        static void AsUser(Action action)
+        {
+            Ui(() =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception ex)
+                {
+                    Unhandled(ex);
+                }
+            });
+        }
+
+        /// <summary>Lets the UI thread run until nothing is queued or loading, or the time is up.</summary>
+        public static bool RunUntilIdle(TimeSpan timeout)
+        {
+            var dispatcher = Deployment.Current.Dispatcher;
+            DateTime end = DateTime.UtcNow + timeout;
+            int quiet = 0;
+            while (DateTime.UtcNow < end)
+            {
+                quiet = dispatcher.IsIdle ? quiet + 1 : 0;
+                if (quiet >= 5)
+                {
+                    return true;
+                }
+                Thread.Sleep(20);
+            }
+            return false;
+        }
+
+        /// <summary>Lets the UI thread run until the condition (read on it) holds, or the time is up.</summary>
+        public static bool WaitFor(Func<bool> condition, TimeSpan timeout)
+        {
+            DateTime end = DateTime.UtcNow + timeout;
+            while (DateTime.UtcNow < end)
+            {
+                if (Ui(condition))
+                {
+                    return true;
+                }
+                Thread.Sleep(20);
+            }
+            return Ui(condition);
+        }
+
+        public static void Tap(UIElement element)
+        {
+            AsUser(() => element.RaiseTap());
+        }
+
+        public static void Hold(UIElement element)
+        {
+            AsUser(() => element.RaiseHold());
+        }
+
+        public static void DoubleTap(UIElement element)
+        {
+            AsUser(() => element.RaiseDoubleTap());
+        }
+
+        public static void MouseDown(UIElement element)
+        {
+            AsUser(() => element.RaiseMouseLeftButtonDown());
+        }
+
+        /// <summary>A swipe across the element; a negative velocity is a swipe to the left.</summary>
+        public static void Swipe(UIElement element, double velocityX)
+        {
+            AsUser(() => element.RaiseManipulation(velocityX));
+        }
+
+        public static void Click(ButtonBase button)
+        {
+            AsUser(() => button.RaiseClick());
+        }
+
+        public static void Click(ApplicationBarIconButton button)
+        {
+            AsUser(() => button.RaiseClick());
+        }
+
+        public static void Click(ApplicationBarMenuItem item)
+        {
+            AsUser(() => item.RaiseClick());
+        }
+
+        public static void Click(MenuItem item)
+        {
+            AsUser(() => item.RaiseClick());
+        }
+
+        public static void SetChecked(ToggleButton box, bool isChecked)
+        {
+            AsUser(() => box.UserSetChecked(isChecked));
+        }
+
+        public static void Type(TextBox box, string text)
+        {
+            AsUser(() => box.UserType(text));
+        }
+
+        public static void Key(UIElement element, Key key)
+        {
+            AsUser(() =>
+            {
+                element.RaiseKeyDown(key);
+                element.RaiseKeyUp(key);
+            });
+        }
+
+        public static void Focus(UIElement element, bool focused)
+        {
+            AsUser(() =>
+            {
+                if (focused) element.RaiseGotFocus();
+                else element.RaiseLostFocus();
+            });
+        }
+
+        public static void Select(Selector selector, int index)
+        {
+            AsUser(() => selector.SelectedIndex = index);
+        }
+
+        public static void Slide(RangeBase slider, double value)
+        {
+            AsUser(() => slider.Value = value);
+        }
+
+        /// <summary>The hardware Back key.</summary>
+        public static void Back()
+        {
+            AsUser(() => Frame.PressBack());
+        }
+
+        /// <summary>Navigates the frame as a tile, a hub item or the OS does.</summary>
+        public static void Navigate(string uri)
+        {
+            AsUser(() => Frame.Navigate(new Uri(uri, UriKind.Relative)));
+        }
+
+        /// <summary>The first element of type T named name below (or at) root, templates included.</summary>
+        public static T Find<T>(UIElement root, Func<T, bool> match) where T : UIElement
+        {
+            return Ui(() => root.SelfAndDescendants().OfType<T>().FirstOrDefault(match));
+        }
+    }
+}

@@ -1,0 +1,160 @@
+// Stand-in for Silverlight data binding (System.Windows.Data): a {Binding} reads its path from the
+// DataContext (or Source), follows INotifyPropertyChanged, applies the converter and sets the
+// target; TwoWay bindings write the user's change back.
+using System;
+using System.ComponentModel;
+using System.Globalization;
+using System.Reflection;
+using System.Collections.Generic;
+
+namespace System.Windows.Data
+{
+    public enum BindingMode { OneWay = 1, OneTime = 2, TwoWay = 3 }
+
+    public interface IValueConverter
+    {
+        object Convert(object value, Type targetType, object parameter, CultureInfo culture);
+        object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture);
+    }
+
+    public class Binding
+    {
+        public Binding() { }
+
+        public Binding(string path)
+        {
+            Path = new PropertyPath(path);
+        }
+
+        public PropertyPath Path { get; set; }
+        public BindingMode Mode { get; set; } = BindingMode.OneWay;
+        public IValueConverter Converter { get; set; }
+        public object ConverterParameter { get; set; }
+        public object Source { get; set; }
+        public string ElementName { get; set; }
+    }
+
+    public sealed class PropertyPath
+    {
+        public PropertyPath(string path)
+        {
+            Path = path ?? "";
+        }
+
+        public string Path { get; private set; }
+    }
+
+    public class BindingExpressionBase
+    {
+    }
+
+    public class BindingExpression : BindingExpressionBase
+    {
+        readonly FrameworkElement target;
+        readonly string property;
+        readonly Binding binding;
+        readonly List<INotifyPropertyChanged> watched = new List<INotifyPropertyChanged>();
+        object leafOwner;
+        PropertyInfo leafProperty;
+        bool updating;
+
+        internal BindingExpression(FrameworkElement target, string property, Binding binding)
+        {
+            this.target = target;
+            this.property = property;
+            this.binding = binding;
+        }
+
+        object Source
+        {
+            get
+            {
+                if (binding.Source != null)
+                {
+                    return binding.Source;
+                }
+                if (binding.ElementName != null)
+                {
+                    return target.FindName(binding.ElementName);
+                }
+                // A binding of DataContext itself reads the parent's context.
+                if (property == "DataContext")
+                {
+                    var parent = target.Parent as FrameworkElement;
+                    return parent == null ? null : parent.DataContext;
+                }
+                return target.DataContext;
+            }
+        }
+
+        internal void Refresh()
+        {
+            foreach (var n in watched)
+            {
+                n.PropertyChanged -= SourceChanged;
+            }
+            watched.Clear();
+            leafOwner = null;
+            leafProperty = null;
+
+            object value = Source;
+            string path = binding.Path == null ? "" : binding.Path.Path;
+            if (path != "" && path != ".")
+            {
+                foreach (string part in path.Split('.'))
+                {
+                    if (value == null)
+                    {
+                        break;
+                    }
+                    var notify = value as INotifyPropertyChanged;
+                    if (notify != null && binding.Mode != BindingMode.OneTime)
+                    {
+                        notify.PropertyChanged += SourceChanged;
+                        watched.Add(notify);
+                    }
+                    leafOwner = value;
+                    leafProperty = value.GetType().GetProperty(part);
+                    value = leafProperty == null ? null : leafProperty.GetValue(value, null);
+                }
+            }
+            var targetProperty = target.GetType().GetProperty(property);
+            if (targetProperty == null)
+            {
+                return;
+            }
+            if (binding.Converter != null)
+            {
+                value = binding.Converter.Convert(value, targetProperty.PropertyType, binding.ConverterParameter, CultureInfo.CurrentCulture);
+            }
+            updating = true;
+            try
+            {
+                targetProperty.SetValue(target, Markup.XamlValues.Coerce(value, targetProperty.PropertyType), null);
+            }
+            finally
+            {
+                updating = false;
+            }
+        }
+
+        void SourceChanged(object sender, PropertyChangedEventArgs e)
+        {
+            Refresh();
+        }
+
+        internal void UpdateSource()
+        {
+            if (updating || binding.Mode != BindingMode.TwoWay || leafProperty == null || !leafProperty.CanWrite)
+            {
+                return;
+            }
+            object value = target.GetType().GetProperty(property).GetValue(target, null);
+            if (binding.Converter != null)
+            {
+                value = binding.Converter.ConvertBack(value, leafProperty.PropertyType, binding.ConverterParameter, CultureInfo.CurrentCulture);
+            }
+            leafProperty.SetValue(leafOwner, Markup.XamlValues.Coerce(value, leafProperty.PropertyType), null);
+        }
+    }
+}
