@@ -9,7 +9,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using System.Windows.Shapes;
 using Microsoft.Phone.Controls;
-using VelveNix.Resources;
 using Microsoft.Phone.Notification;
 using System.Xml.Linq;
 using VelveNix.Library.Helper;

@@ -30,6 +30,18 @@ namespace PhoneStandIn
         /// <summary>The network type the phone reports (WiFi unless a test sets another).</summary>
         public static NetworkInterfaceType NetworkType { get; set; } = NetworkInterfaceType.Wireless80211;
 
+        /// <summary>The capabilities the app's manifest declares; null lets everything through.</summary>
+        public static ICollection<string> Capabilities { get; set; }
+
+        /// <summary>As the phone does, refuses what the manifest did not ask for.</summary>
+        internal static void Demand(string capability)
+        {
+            if (Capabilities != null && !Capabilities.Contains(capability))
+            {
+                throw new UnauthorizedAccessException("Access to " + capability + " is denied");
+            }
+        }
+
         /// <summary>The exception that ended the application, once one has.</summary>
         public static Exception Terminated { get; private set; }
 
@@ -44,7 +56,8 @@ namespace PhoneStandIn
             get { return PhoneApplicationFrame.Root; }
         }
 
-        internal static void Show(string kind, string text)
+        /// <summary>Writes what the phone shows the user to the output, as "Kind: text".</summary>
+        public static void Show(string kind, string text)
         {
             string line = kind + ": " + text;
             lock (gate)
@@ -117,6 +130,50 @@ namespace PhoneStandIn
                 AsUser(() => PhoneApplicationService.Current.RaiseLaunching());
                 return app;
             });
+        }
+
+        /// <summary>Runs a scheduled agent as the OS does: creates it and invokes it with the task.</summary>
+        public static Microsoft.Phone.Scheduler.ScheduledTaskAgent InvokeAgent(Type agentType, Microsoft.Phone.Scheduler.ScheduledTask task)
+        {
+            return Ui(() =>
+            {
+                var agent = (Microsoft.Phone.Scheduler.ScheduledTaskAgent)Activator.CreateInstance(agentType);
+                Emulator.Show("Agent", "invoked for " + task.Name);
+                agent.Invoke(task);
+                return agent;
+            });
+        }
+
+        /// <summary>What the page shown holds, a line per visible text, list and image.</summary>
+        public static IList<string> Screen()
+        {
+            return Ui(() =>
+            {
+                var lines = new List<string>();
+                if (Frame != null && Frame.Content is UIElement)
+                {
+                    Describe((UIElement)Frame.Content, "", lines);
+                }
+                return lines;
+            });
+        }
+
+        static void Describe(UIElement element, string indent, List<string> lines)
+        {
+            if (element.Visibility != Visibility.Visible)
+            {
+                return;
+            }
+            var text = element as TextBlock;
+            var box = element as TextBox;
+            var list = element as ItemsControl;
+            if (text != null && !string.IsNullOrEmpty(text.Text)) lines.Add(indent + text.Text);
+            else if (box != null) lines.Add(indent + "[" + box.Text + "]");
+            else if (list is ListBox) lines.Add(indent + "(" + ((FrameworkElement)list).Name + ": " + list.Items.Count + " items)");
+            foreach (var child in element.VisualChildren)
+            {
+                Describe(child, indent + "  ", lines);
+            }
         }
 
         /// <summary>The user leaves the app (Start button): the page is left, then Deactivated.</summary>
@@ -206,7 +263,35 @@ namespace PhoneStandIn
 
         public static void Tap(UIElement element)
         {
-            AsUser(() => element.RaiseTap());
+            Tap(element, new Point());
+        }
+
+        /// <summary>A tap at a point relative to the element.</summary>
+        public static void Tap(UIElement element, Point position)
+        {
+            AsUser(() =>
+            {
+                element.RaiseTap(position);
+                GestureService.RaiseTap(element);
+            });
+        }
+
+        /// <summary>The visual state a control was last taken to.</summary>
+        public static string StateOf(Control control)
+        {
+            return Ui(() => control.VisualState);
+        }
+
+        /// <summary>The playback of the media element reaches its end.</summary>
+        public static void EndMedia(MediaElement media)
+        {
+            AsUser(() => media.End());
+        }
+
+        /// <summary>The user shakes the phone: the accelerometer reports this reading.</summary>
+        public static void Shake(float x, float y, float z)
+        {
+            Microsoft.Devices.Sensors.Accelerometer.Report(x, y, z);
         }
 
         public static void Hold(UIElement element)

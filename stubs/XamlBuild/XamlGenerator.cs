@@ -75,7 +75,7 @@ namespace XamlBuild
 
             var fields = new List<KeyValuePair<string, string>>();
             var seen = new HashSet<string>();
-            foreach (var element in Named(root))
+            foreach (var element in new[] { root }.Where(r => r.Attribute(XName.Get("Name", XamlNs)) != null).Concat(Named(root)))
             {
                 string fieldName = (string)element.Attribute(XName.Get("Name", XamlNs));
                 if (!seen.Add(fieldName))

@@ -304,3 +304,20 @@ namespace VelveNix.Tests
         }
     }
 }
+
+namespace VelveNix.Tests
+{
+    public class LibraryControlTests : PhoneTest
+    {
+        [Fact]
+        public void Watermark_shows_only_while_the_box_is_empty()
+        {
+            var box = Emulator.Ui(() => new WatermarkTextBox { WatermarkText = "输入片名或主演(可用拼音)" });
+            Assert.Equal("WatermarkShown", Emulator.StateOf(box));
+            Emulator.Type(box, "变形金刚");
+            Assert.Equal("WatermarkHidden", Emulator.StateOf(box));
+            Emulator.Type(box, "");
+            Assert.Equal("WatermarkShown", Emulator.StateOf(box));
+        }
+    }
+}

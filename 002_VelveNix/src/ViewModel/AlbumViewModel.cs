@@ -6,16 +6,11 @@ using VelveNix.Model;
 using System.Windows;
 
 using VelveNix.DataService;
-using System.Traffic;
 using VelveNix.ViewModel;
-using VelveNixWP.View.CustomControl;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using Microsoft.Xna.Framework.Media;
-using VelveNix.Library.mp4;
 using Microsoft.Phone.BackgroundTransfer;
-using VelveNixWP.View;
-using Taskbar;
 using VallaVex.WindowsPhone7Unleashed;
 using System.Collections.ObjectModel;
 using System.Windows.Input;

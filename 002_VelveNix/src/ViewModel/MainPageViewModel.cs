@@ -12,7 +12,6 @@ using System.Windows.Media.Animation;
 using System.Collections.ObjectModel;
 using System.Xml.Linq;
 using VallaVex;
-using VelveNix.Library.mp4;
 using System.IO.IsolatedStorage;
 using VallaVex.WindowsPhone7Unleashed;
 

@@ -23,6 +23,10 @@ namespace Microsoft.Phone.Info
 
         public static object GetValue(string propertyName)
         {
+            if (propertyName == "DeviceUniqueId")
+            {
+                Emulator.Demand("ID_CAP_IDENTITY_DEVICE");
+            }
             switch (propertyName)
             {
                 case "ApplicationCurrentMemoryUsage":
@@ -44,6 +48,7 @@ namespace Microsoft.Phone.Info
     {
         public static bool TryGetValue(string propertyName, out object propertyValue)
         {
+            Emulator.Demand("ID_CAP_IDENTITY_USER");
             propertyValue = propertyName == "ANID" ? "A=0123456789ABCDEF0123456789ABCDEF&E=000&W=1" : null;
             return propertyValue != null;
         }

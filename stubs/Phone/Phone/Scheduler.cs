@@ -39,6 +39,11 @@ namespace Microsoft.Phone.Scheduler
             lock (actions) { return actions.FirstOrDefault(a => a.Name == name); }
         }
 
+        public static IEnumerable<T> GetActions<T>() where T : ScheduledAction
+        {
+            lock (actions) { return actions.OfType<T>().ToList(); }
+        }
+
         public static void Add(ScheduledAction action)
         {
             if (string.IsNullOrEmpty(action.Description) && action is PeriodicTask)

@@ -82,14 +82,42 @@ namespace Microsoft.Phone.Controls
         }
     }
 
-    public class GestureListener
+    public class GestureEventArgs : EventArgs
     {
+        public bool Handled { get; set; }
     }
 
+    public class GestureListener
+    {
+        public event EventHandler<GestureEventArgs> Tap;
+
+        internal void RaiseTap(object element)
+        {
+            if (Tap != null)
+            {
+                Tap(element, new GestureEventArgs());
+            }
+        }
+    }
+
+    /// <summary>The listener attached to an element hears the taps on it.</summary>
     public static class GestureService
     {
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<DependencyObject, GestureListener> listeners =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<DependencyObject, GestureListener>();
+
         public static void SetGestureListener(DependencyObject obj, GestureListener value)
         {
+            listeners.AddOrUpdate(obj, value);
+        }
+
+        internal static void RaiseTap(UIElement element)
+        {
+            GestureListener listener;
+            if (listeners.TryGetValue(element, out listener))
+            {
+                listener.RaiseTap(element);
+            }
         }
     }
 

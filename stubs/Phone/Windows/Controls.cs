@@ -16,6 +16,11 @@ namespace System.Windows.Controls
 {
     public class Control : FrameworkElement
     {
+        /// <summary>The state VisualStateManager last took the control to (the template is not drawn).</summary>
+        internal string VisualState { get; set; }
+
+        protected object DefaultStyleKey { get; set; }
+
         public bool IsEnabled { get; set; } = true;
         public Brush Background { get; set; }
         public Brush Foreground { get; set; }
@@ -24,6 +29,17 @@ namespace System.Windows.Controls
         {
             RaiseGotFocus();
             return true;
+        }
+
+        protected virtual void OnGotFocus(RoutedEventArgs e) { }
+
+        protected virtual void OnKeyDown(System.Windows.Input.KeyEventArgs e) { }
+
+        /// <summary>The class handlers, which run before the instance handlers of the same element.</summary>
+        internal override void OnRouted(RoutedEventArgs e)
+        {
+            if (e is System.Windows.Input.KeyEventArgs) OnKeyDown((System.Windows.Input.KeyEventArgs)e);
+            else if (e.GetType() == typeof(RoutedEventArgs)) OnGotFocus(e);
         }
     }
 
@@ -223,6 +239,11 @@ namespace System.Windows.Controls
         }
 
         public int SelectionStart { get; set; }
+
+        public void Select(int start, int length)
+        {
+            SelectionStart = start;
+        }
 
         public event TextChangedEventHandler TextChanged;
 
@@ -572,6 +593,19 @@ namespace System.Windows.Controls.Primitives
             {
                 selectedIndex = -1;
             }
+        }
+    }
+}
+
+namespace System.Windows
+{
+    /// <summary>Records the state a control is taken to; there is no template to animate.</summary>
+    public static class VisualStateManager
+    {
+        public static bool GoToState(System.Windows.Controls.Control control, string stateName, bool useTransitions)
+        {
+            control.VisualState = stateName;
+            return true;
         }
     }
 }

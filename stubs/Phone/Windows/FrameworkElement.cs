@@ -121,6 +121,10 @@ namespace System.Windows
             args.OriginalSource = this;
             for (UIElement e = this; e != null; e = e.VisualParent)
             {
+                if (classHandled)
+                {
+                    e.OnRouted(args);
+                }
                 var d = handlers(e);
                 if (d != null)
                 {
@@ -134,15 +138,30 @@ namespace System.Windows
             }
         }
 
-        internal void RaiseTap() { RaiseRouted(e => e.Tap, new GestureEventArgs()); }
+        /// <summary>Set while raising a key or focus event, whose class handlers (OnKeyDown, OnGotFocus) run.</summary>
+        [ThreadStatic]
+        static bool classHandled;
+
+        internal virtual void OnRouted(RoutedEventArgs e)
+        {
+        }
+
+        void RaiseWithClassHandlers<T>(Func<UIElement, Delegate> handlers, T args) where T : RoutedEventArgs
+        {
+            classHandled = true;
+            try { RaiseRouted(handlers, args); }
+            finally { classHandled = false; }
+        }
+
+        internal void RaiseTap(Point position) { RaiseRouted(e => e.Tap, new GestureEventArgs { Position = position }); }
         internal void RaiseDoubleTap() { RaiseRouted(e => e.DoubleTap, new GestureEventArgs()); }
         internal void RaiseHold() { RaiseRouted(e => e.Hold, new GestureEventArgs()); }
         internal void RaiseMouseLeftButtonDown() { RaiseRouted(e => e.MouseLeftButtonDown, new MouseButtonEventArgs()); }
         internal void RaiseMouseEnter() { if (MouseEnter != null) MouseEnter(this, new MouseEventArgs { OriginalSource = this }); }
         internal void RaiseMouseLeave() { if (MouseLeave != null) MouseLeave(this, new MouseEventArgs { OriginalSource = this }); }
-        internal void RaiseKeyDown(Key key) { RaiseRouted(e => e.KeyDown, new KeyEventArgs(key)); }
+        internal void RaiseKeyDown(Key key) { RaiseWithClassHandlers(e => e.KeyDown, new KeyEventArgs(key)); }
         internal void RaiseKeyUp(Key key) { RaiseRouted(e => e.KeyUp, new KeyEventArgs(key)); }
-        internal void RaiseGotFocus() { RaiseRouted(e => e.GotFocus, new RoutedEventArgs()); }
+        internal void RaiseGotFocus() { RaiseWithClassHandlers(e => e.GotFocus, new RoutedEventArgs()); }
         internal void RaiseLostFocus() { RaiseRouted(e => e.LostFocus, new RoutedEventArgs()); }
 
         internal void RaiseManipulation(double velocityX)

@@ -6,7 +6,15 @@ namespace System.Windows.Input
 {
     public class GestureEventArgs : RoutedEventArgs, IHandled
     {
+        internal Point Position;
+
         public bool Handled { get; set; }
+
+        /// <summary>Where the tap was (the emulator taps at a point relative to the tapped element).</summary>
+        public Point GetPosition(UIElement relativeTo)
+        {
+            return Position;
+        }
     }
 
     public class ManipulationVelocities

@@ -81,6 +81,34 @@ namespace System.Windows.Media
     {
     }
 
+    /// <summary>Raises Rendering on the UI thread about thirty times a second while anyone listens.</summary>
+    public static class CompositionTarget
+    {
+        static EventHandler rendering;
+        static DispatcherTimer frames;
+
+        public static event EventHandler Rendering
+        {
+            add
+            {
+                rendering += value;
+                if (frames == null)
+                {
+                    frames = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(33) };
+                    frames.Tick += (s, e) =>
+                    {
+                        if (rendering != null) rendering(null, EventArgs.Empty);
+                    };
+                    frames.Start();
+                }
+            }
+            remove
+            {
+                rendering -= value;
+            }
+        }
+    }
+
     public static class VisualTreeHelper
     {
         public static int GetChildrenCount(DependencyObject reference)
@@ -139,6 +167,15 @@ namespace System.Windows.Media.Imaging
 
         public void Invalidate()
         {
+        }
+    }
+
+    public static class Extensions
+    {
+        /// <summary>Writes the (blank) picture as a JPEG stream holding no image data.</summary>
+        public static void SaveJpeg(this WriteableBitmap bitmap, Stream targetStream, int targetWidth, int targetHeight, int orientation, int quality)
+        {
+            targetStream.Write(new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 }, 0, 4);
         }
     }
 }

@@ -1,0 +1,51 @@
+// Stand-in for Microsoft.Phone.Tasks (the launchers): Show() writes what the phone would open
+// (the e-mail or SMS editor with its text, the Marketplace page) to the emulator's output.
+using System;
+using PhoneStandIn;
+
+namespace Microsoft.Phone.Tasks
+{
+    public enum MarketplaceContentType { Applications = 1, Music = 2 }
+
+    public sealed class EmailComposeTask
+    {
+        public string To { get; set; }
+        public string Subject { get; set; }
+        public string Body { get; set; }
+
+        public void Show()
+        {
+            Emulator.Show("Email", "to " + To + ", subject " + Subject + ": " + Body);
+        }
+    }
+
+    public sealed class SmsComposeTask
+    {
+        public string To { get; set; }
+        public string Body { get; set; }
+
+        public void Show()
+        {
+            Emulator.Show("Sms", "to " + To + ": " + Body);
+        }
+    }
+
+    public sealed class MarketplaceDetailTask
+    {
+        public string ContentIdentifier { get; set; }
+        public MarketplaceContentType ContentType { get; set; }
+
+        public void Show()
+        {
+            Emulator.Show("Marketplace", "detail of " + ContentIdentifier);
+        }
+    }
+
+    public sealed class MarketplaceReviewTask
+    {
+        public void Show()
+        {
+            Emulator.Show("Marketplace", "review of this app");
+        }
+    }
+}
