@@ -271,6 +271,15 @@ namespace PhoneStandIn
         {
             AsUser(() =>
             {
+                for (UIElement e = element; e != null; e = e.VisualParent)
+                {
+                    var list = e.VisualParent as ListBox;
+                    if (e is ListBoxItem && list != null)
+                    {
+                        list.SelectedIndex = list.Containers.IndexOf(e);
+                        break;
+                    }
+                }
                 element.RaiseTap(position);
                 GestureService.RaiseTap(element);
             });

@@ -75,10 +75,20 @@ namespace Microsoft.Phone.Controls
 
     public static class ContextMenuService
     {
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<DependencyObject, ContextMenu> menus =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<DependencyObject, ContextMenu>();
+
         /// <summary>The menu belongs to the element: it sees the element's DataContext.</summary>
         public static void SetContextMenu(DependencyObject element, ContextMenu value)
         {
             value.VisualParent = (UIElement)element;
+            menus.AddOrUpdate(element, value);
+        }
+
+        public static ContextMenu GetContextMenu(DependencyObject element)
+        {
+            ContextMenu menu;
+            return menus.TryGetValue(element, out menu) ? menu : null;
         }
     }
 

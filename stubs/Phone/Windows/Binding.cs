@@ -105,7 +105,8 @@ namespace System.Windows.Data
                 {
                     if (value == null)
                     {
-                        break;
+                        // The path cannot be followed yet: the target keeps its value.
+                        return;
                     }
                     var notify = value as INotifyPropertyChanged;
                     if (notify != null && binding.Mode != BindingMode.OneTime)

@@ -508,7 +508,7 @@ namespace System.Windows.Controls.Primitives
                 }
                 isChecked = value;
                 TargetChanged("IsChecked");
-                var handler = value == true ? Checked : Unchecked;
+                var handler = value == true ? Checked : value == false ? Unchecked : null;
                 if (handler != null)
                 {
                     handler(this, new RoutedEventArgs { OriginalSource = this });
@@ -580,6 +580,8 @@ namespace System.Windows.Controls.Primitives
             }
             var removed = SelectedItem == null ? new object[0] : new[] { SelectedItem };
             selectedIndex = index;
+            TargetChanged("SelectedIndex");
+            TargetChanged("SelectedItem");
             var added = SelectedItem == null ? new object[0] : new[] { SelectedItem };
             if (SelectionChanged != null)
             {
