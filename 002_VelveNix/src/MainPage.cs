@@ -530,6 +530,7 @@ namespace VelveNix
                     {
                         MarketplaceDetailTask marketplaceDetailTask = new MarketplaceDetailTask();
                         App.UpdateType = appVersion.UpdateType;
+                        App.LatestVersion = appVersion.Version;
                         if (!IsShower)
                         {
                             switch (appVersion.UpdateType)
@@ -608,7 +609,7 @@ namespace VelveNix
                         {
                             App.IsCloseApplication = true;
                             if (MessageBox.Show(exception.Data["message"].ToString()) == MessageBoxResult.OK)
-                                throw new Exception();
+                                throw new QuitException();
                             MessageBox.Show(PromtMessage.NetworkDataError);
                         }
                     }
@@ -624,7 +625,7 @@ namespace VelveNix
         private void GetIface5Data()
         {
             string uri = UrlHelper.MakeSimpleRequestUrl("iface5", App.CurrentContext.Did) +
-            "&version=" + App.Version + "&ua=" + DeviceInfo.GetDeviceManufacturer() + ' ' + DeviceInfo.GetDeviceName() + "all_episode=-1";
+            "&version=" + App.Version + "&ua=" + DeviceInfo.GetDeviceManufacturer() + ' ' + DeviceInfo.GetDeviceName() + "&all_episode=-1";
             Uri IndexDataUri = new Uri(uri);
             CommonDataService.GetXmlData(IndexDataUri, (xDoc, except) =>
             {

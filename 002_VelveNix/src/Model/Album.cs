@@ -431,7 +431,7 @@ namespace VelveNix.Model
             set
             {
                 _orgImgUrl = value;
-                base.NotifyPropertyChanged("TempImgUrl");
+                base.NotifyPropertyChanged("OrgImgUrl");
             }
         }
 

@@ -239,7 +239,7 @@ namespace VelveNix.Model
             set
             {
                 _orgImgUrl = value;
-                base.NotifyPropertyChanged("TempImgUrl");
+                base.NotifyPropertyChanged("OrgImgUrl");
             }
         }
 

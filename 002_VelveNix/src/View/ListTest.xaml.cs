@@ -315,9 +315,11 @@ namespace VelveNix.View
                         // the empty catch below.
                         if (_albumCollectionVM.AlbumsNew == null || _albumCollectionVM.AlbumsNew.Count == 0)
                         {
-                            // With a network, an empty tab sets IsShow. Without one, an empty tab
-                            // shows the error panel, but only once App.AppXmlData exists.
+                            // With a network, an empty tab sets IsShow and loads its first page.
+                            // Without one, an empty tab shows the error panel, but only once
+                            // App.AppXmlData exists.
                             _albumCollectionVM.IsShow = true;
+                            _albumCollectionVM.FetchMoreDataCommandNew.Execute(null);
                         }
                     }
                     if (selectIndex == 1)
@@ -325,6 +327,7 @@ namespace VelveNix.View
                         if (_albumCollectionVM.AlbumsHot.Count == 0)
                         {
                             _albumCollectionVM.IsShow = true;
+                            _albumCollectionVM.FetchMoreDataCommandHot.Execute(null);
                         }
                     }
                     if (selectIndex == 2)
@@ -332,6 +335,7 @@ namespace VelveNix.View
                         if (_albumCollectionVM.AlbumsGood.Count == 0)
                         {
                             _albumCollectionVM.IsShow = true;
+                            _albumCollectionVM.FetchMoreDataCommandGood.Execute(null);
                         }
                     }
                 }

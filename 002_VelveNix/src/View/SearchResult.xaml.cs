@@ -77,6 +77,7 @@ namespace VelveNix.View
                             {
                                 txtSearchKey.WatermarkText = "";
                             }
+                            GetSearchResult();
                         }
                     }
                     else if (e.NavigationMode == NavigationMode.Back)
