@@ -170,8 +170,7 @@ namespace VelveNix
         }
 
         /// <summary>
-        /// When the key is absent, IsolatedStorageSettings.TryGetValue sets context to null.
-        /// CurrentContext then becomes null, not the fresh TombstoneModel. Any failure leaves
+        /// When the key is absent, CurrentContext is left as it is. Any failure leaves
         /// CurrentContext unchanged.
         /// </summary>
         public static void LoadState()
@@ -185,9 +184,8 @@ namespace VelveNix
                 if (settings.TryGetValue("DORDATORContext", out context))
                 {
                     pas.State["DORDATORContext"] = context;
+                    CurrentContext = context;
                 }
-
-                CurrentContext = context;
             }
             catch
             {

@@ -102,8 +102,12 @@ namespace PhoneStandIn
         /// <summary>Forgets the last application: tiles, scheduled tasks, settings, state and answers.</summary>
         public static void Reset()
         {
+            RunUntilIdle(TimeSpan.FromSeconds(5));
             Ui(() =>
             {
+                Deployment.Current.Dispatcher.Clear();
+                CompositionTarget.Reset();
+                Microsoft.Devices.Sensors.Accelerometer.Reset();
                 Application.Current = null;
                 PhoneApplicationFrame.Root = null;
                 PhoneApplicationService.Current = null;
@@ -118,6 +122,7 @@ namespace PhoneStandIn
                 answers.Clear();
             }
             Terminated = null;
+            Capabilities = null;
             NetworkType = NetworkInterfaceType.Wireless80211;
         }
 

@@ -1326,7 +1326,7 @@ namespace VelveNix.View
                         {
                             avm.SmallCurrentAlbum = smallAlbum;
                             InitCurrentAlbum(album);
-                            avm.DetailAlbums = album.SmallEpisodeCollection;
+                            avm.DetailData = album.SmallEpisodeCollection;
                             // The tile path shows the episode-count panel only for category 4; the
                             // hub path also does so for 3 and 9.
                             if (smallAlbum.CategoryId == 4 && smallAlbum.EpisodeCount != 1)
@@ -1363,7 +1363,7 @@ namespace VelveNix.View
                         {
                             avm.SmallCurrentAlbum = smallAlbum;
                             InitCurrentAlbum(album);
-                            avm.DetailAlbums = album.SmallEpisodeCollection;
+                            avm.DetailData = album.SmallEpisodeCollection;
                             if (smallAlbum.CategoryId == 4 && smallAlbum.EpisodeCount != 1)
                             {
                                 EpisodeCountPanle.Visibility = Visibility.Visible;

@@ -934,7 +934,7 @@ namespace VelveNix.View
 
                     if (App.myplay != null)
                     {
-                        DordaTorPlayer.Source = new Uri(App.myplay, UriKind.Relative);
+                        DordaTorPlayer.Source = new Uri(App.myplay, UriKind.Absolute);
                     }
                 }
             }
@@ -1102,7 +1102,7 @@ namespace VelveNix.View
                         // stays.
                         if (url != null)
                         {
-                            DordaTorPlayer.Source = new Uri(url, UriKind.Relative);
+                            DordaTorPlayer.Source = new Uri(url, UriKind.Absolute);
                         }
                     });
                 }
@@ -1359,7 +1359,7 @@ namespace VelveNix.View
 
                 if (App.myplay != null)
                 {
-                    DordaTorPlayer.Source = new Uri(App.myplay, UriKind.Relative);
+                    DordaTorPlayer.Source = new Uri(App.myplay, UriKind.Absolute);
                 }
             }
         }

@@ -110,6 +110,11 @@ namespace Microsoft.Devices.Sensors
             Stop();
         }
 
+        internal static void Reset()
+        {
+            lock (started) { started.Clear(); }
+        }
+
         /// <summary>A reading reaches every started sensor on a sensor thread, as on the phone.</summary>
         internal static void Report(float x, float y, float z)
         {

@@ -99,6 +99,20 @@ namespace System.Windows.Threading
             }
         }
 
+        /// <summary>Drops every queued call and timer (a new app starts with none).</summary>
+        internal void Clear()
+        {
+            lock (gate)
+            {
+                queue.Clear();
+                foreach (var t in timers)
+                {
+                    t.Forget();
+                }
+                timers.Clear();
+            }
+        }
+
         internal void OperationStarted()
         {
             Interlocked.Increment(ref outstanding);
@@ -242,6 +256,11 @@ namespace System.Windows.Threading
         {
             IsEnabled = false;
             Deployment.Current.Dispatcher.RemoveTimer(this);
+        }
+
+        internal void Forget()
+        {
+            IsEnabled = false;
         }
 
         internal void Fire()

@@ -107,6 +107,12 @@ namespace System.Windows.Media
                 rendering -= value;
             }
         }
+
+        internal static void Reset()
+        {
+            rendering = null;
+            frames = null;
+        }
     }
 
     public static class VisualTreeHelper
