@@ -149,7 +149,7 @@ namespace VelveNix
             IsFirstStartApp = true;
             // SaveState reads CurrentContext.Did. If CurrentContext is null, that read throws
             // inside its catch and nothing is saved.
-            CurrentContext = new TombstoneModel();
+            CurrentContext = new TombstoneModel { Did = DeviceInfo.GetDeviceUniqueId() };
         }
 
         /// <summary>

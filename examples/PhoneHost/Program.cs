@@ -1,8 +1,9 @@
 // The start: does the phone's part and no more. It reads the app's manifest (start page,
 // capabilities, background agent), creates the App, raises Launching and navigates to the start
 // page, or to the page given on the command line (as the phone does when a pinned tile or a hub
-// item is tapped), lets the UI thread run a while and prints what the page shows. With --agent it
-// then invokes the scheduled agent the app registered, as the OS does.
+// item is tapped), lets the UI thread run a while and prints what the page shows. Each
+// --pinned URI is a tile the user pinned in an earlier run. With --agent it then invokes the scheduled agent the app
+// registered, as the OS does, and prints the tiles.
 using System;
 using System.IO;
 using System.Linq;
@@ -57,8 +58,19 @@ namespace PhoneHost
         static int Main(string[] args)
         {
             bool runAgent = args.Contains("--agent");
-            string uri = args.FirstOrDefault(a => a.StartsWith("/"));
+            string uri = null;
             TimeSpan wait = TimeSpan.FromSeconds(15);
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--pinned" && i + 1 < args.Length)
+                {
+                    Emulator.PinTile(args[++i]);
+                }
+                else if (args[i].StartsWith("/"))
+                {
+                    uri = args[i];
+                }
+            }
 
             Start(uri);
             Emulator.RunUntilIdle(wait);

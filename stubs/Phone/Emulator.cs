@@ -108,6 +108,7 @@ namespace PhoneStandIn
                 Deployment.Current.Dispatcher.Clear();
                 CompositionTarget.Reset();
                 Microsoft.Devices.Sensors.Accelerometer.Reset();
+                Microsoft.Phone.Notification.HttpNotificationChannel.Reset();
                 Application.Current = null;
                 PhoneApplicationFrame.Root = null;
                 PhoneApplicationService.Current = null;
@@ -198,6 +199,42 @@ namespace PhoneStandIn
             {
                 PhoneApplicationService.Current.RaiseActivated(instancePreserved);
                 Frame.Return();
+            });
+        }
+
+        static List<Uri> tombstonedJournal;
+
+        /// <summary>
+        /// The OS ends the deactivated app's process: the app, its frame and pages are dropped;
+        /// PhoneApplicationService.State, settings, isolated storage and the frame's journal stay.
+        /// </summary>
+        public static void Tombstone()
+        {
+            Ui(() =>
+            {
+                tombstonedJournal = Frame.Journal();
+                Deployment.Current.Dispatcher.Clear();
+                Application.Current = null;
+                PhoneApplicationFrame.Root = null;
+                PhoneApplicationService.Current = null;
+            });
+        }
+
+        /// <summary>
+        /// The user returns to a tombstoned app: a new application is created, Activated is raised
+        /// (instance not preserved) and the page it showed is created again.
+        /// </summary>
+        public static Application Reactivate(Type applicationType)
+        {
+            return Ui(() =>
+            {
+                var app = (Application)Activator.CreateInstance(applicationType);
+                AsUser(() =>
+                {
+                    PhoneApplicationService.Current.RaiseActivated(false);
+                    Frame.Restore(tombstonedJournal);
+                });
+                return app;
             });
         }
 
@@ -391,6 +428,12 @@ namespace PhoneStandIn
         public static void Back()
         {
             AsUser(() => Frame.PressBack());
+        }
+
+        /// <summary>A tile with this address is on the Start screen, pinned in an earlier run.</summary>
+        public static void PinTile(string uri)
+        {
+            ShellTile.Pin(new Uri(uri, UriKind.Relative));
         }
 
         /// <summary>Navigates the frame as a tile, a hub item or the OS does.</summary>

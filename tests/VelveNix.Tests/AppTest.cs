@@ -16,7 +16,12 @@ namespace VelveNix.Tests
     {
         protected AppTest()
         {
-            // A fresh process on the phone: the app's and the library's static state starts over.
+            FreshProcess();
+        }
+
+        /// <summary>A new process on the phone: the app's and the library's static state starts over.</summary>
+        protected static void FreshProcess()
+        {
             foreach (var assembly in new[] { typeof(VelveNix.App).Assembly, typeof(VelveNix.Library.Helper.LocalFileHelper).Assembly })
             {
                 foreach (var type in assembly.GetTypes().Where(t => t.TypeInitializer != null && !t.ContainsGenericParameters))

@@ -247,7 +247,8 @@ namespace Microsoft.Phone.Controls
                     return;
                 }
                 backStack.RemoveAt(backStack.Count - 1);
-                Show(entry.Source, (PhoneApplicationPage)entry.Page, NavigationMode.Back);
+                // A page dropped with a tombstoned process is created again from its address.
+                Show(entry.Source, (PhoneApplicationPage)entry.Page ?? CreatePage(entry.Source), NavigationMode.Back);
             });
         }
 
@@ -316,7 +317,7 @@ namespace Microsoft.Phone.Controls
         {
             CurrentSource = source;
             page.NavigationService = service;
-            if (mode == NavigationMode.New)
+            if (mode == NavigationMode.New || page.NavigationContext == null)
             {
                 page.NavigationContext = new NavigationContext(Query(source));
             }
@@ -346,6 +347,26 @@ namespace Microsoft.Phone.Controls
             {
                 Current.NavigatedTo(new NavigationEventArgs(CurrentSource, Current, NavigationMode.Back));
             }
+        }
+
+        /// <summary>The addresses of the pages behind and of the page shown, oldest first.</summary>
+        internal List<Uri> Journal()
+        {
+            var uris = backStack.Select(entry => entry.Source).ToList();
+            uris.Add(CurrentSource);
+            return uris;
+        }
+
+        /// <summary>A tombstoned app comes back: the page it showed is created again (Back) and the
+        /// pages behind are created when the user goes back to them.</summary>
+        internal void Restore(List<Uri> journal)
+        {
+            foreach (var uri in journal.Take(journal.Count - 1))
+            {
+                backStack.Add(new JournalEntry(uri, null));
+            }
+            var last = journal[journal.Count - 1];
+            Show(last, CreatePage(last), NavigationMode.Back);
         }
 
         /// <summary>The hardware Back key: the page may cancel; with nothing behind, the app closes.</summary>

@@ -81,5 +81,10 @@ namespace Microsoft.Phone.Notification
         public void Dispose()
         {
         }
+
+        internal static void Reset()
+        {
+            lock (open) { open.Clear(); }
+        }
     }
 }

@@ -203,6 +203,18 @@ namespace Microsoft.Phone.Shell
             Deployment.Current.Dispatcher.BeginInvoke(() => Emulator.Deactivate());
         }
 
+        /// <summary>A tile the user pinned in an earlier run (the Start screen keeps it).</summary>
+        internal static void Pin(Uri navigationUri)
+        {
+            if (!ActiveTiles.Any(t => t.NavigationUri.OriginalString == navigationUri.OriginalString))
+            {
+                lock (tiles)
+                {
+                    tiles.Add(new ShellTile(navigationUri));
+                }
+            }
+        }
+
         public void Update(ShellTileData data)
         {
             Apply(data);
