@@ -2,12 +2,9 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using Microsoft.Phone.Notification;
 using Microsoft.Phone.Scheduler;
+using Microsoft.Phone.Shell;
 using PhoneStandIn;
 using VelveNix.Library.Helper;
 using VelveNix.View;
@@ -21,13 +18,19 @@ namespace VelveNix.Tests
         [Fact]
         public void Home_page_loads_focus_categories_rankings_and_schedules_the_agent()
         {
-            StartAtHome();
+            var home = StartAtHome();
             var vm = Resource<MainPageViewModel>("MainPageViewModelDataSource");
             Assert.True(Until(() => vm.EasyRanks != null && vm.EasyRanks.Count > 0));
             Assert.True(Until(() => ScheduledActionService.Find("DORDATORAgent") != null));
             Assert.NotNull(vm.Focus);
             Assert.Contains(vm.IndexCategories, c => c.Name == "电视剧");
             Assert.Equal("2.1", VelveNix.App.LatestVersion);
+
+            var menu = Emulator.Ui(() => home.ApplicationBar.MenuItems.Cast<ApplicationBarMenuItem>().ToList());
+            Emulator.Click(menu.First(m => m.Text == "检查更新"));
+            Emulator.Click(menu.First(m => m.Text == "评价"));
+            Assert.Contains("MessageBox: " + PromtMessage.MsgCurrentVersion + "2.1", Emulator.Shown);
+            Assert.Contains("Marketplace: review of this app", Emulator.Shown);
             Assert.Null(Emulator.Terminated);
         }
 
@@ -71,37 +74,26 @@ namespace VelveNix.Tests
         public void Closing_sends_the_exit_ping()
         {
             StartAtHome();
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var proxy = WebRequest.DefaultWebProxy;
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
-            try
+            using (var proxy = new TestProxy(line => ""))
             {
-                Task<string> received = ReadRequestLine(listener);
                 Emulator.Close();
-                Assert.True(received.Wait(Patience));
-                Assert.Equal("GET " + UrlHelper.MakeExitAppUrl() + " HTTP/1.1", received.Result);
-            }
-            finally
-            {
-                WebRequest.DefaultWebProxy = proxy;
-                listener.Stop();
+                Assert.True(proxy.Requests.TryTake(out string request, Patience));
+                Assert.Equal("GET " + UrlHelper.MakeExitAppUrl() + " HTTP/1.1", request);
             }
         }
 
-        /// <summary>Answers one proxied request with an empty 200 and gives its request line.</summary>
-        static async Task<string> ReadRequestLine(TcpListener listener)
+        [Fact]
+        public void A_paused_service_shows_the_servers_message_and_quits()
         {
-            using (var client = await listener.AcceptTcpClientAsync())
-            using (var stream = client.GetStream())
+            using (new TestProxy(line => line.Contains("/api/init?")
+                ? "<response><header><respcode>1</respcode></header><result><message>服务器维护中</message></result></response>"
+                : null))
             {
-                var reader = new StreamReader(stream, Encoding.ASCII);
-                string line = await reader.ReadLineAsync();
-                while (!string.IsNullOrEmpty(await reader.ReadLineAsync())) { }
-                byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
-                await stream.WriteAsync(answer, 0, answer.Length);
-                return line;
+                Start();
+                Assert.True(Until(() => Emulator.Terminated != null));
             }
+            Assert.IsType<QuitException>(Emulator.Terminated);
+            Assert.Contains("MessageBox: 服务器维护中", Emulator.Shown);
         }
     }
 }

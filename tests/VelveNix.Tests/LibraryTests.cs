@@ -321,3 +321,26 @@ namespace VelveNix.Tests
         }
     }
 }
+
+namespace VelveNix.Tests
+{
+    public class GetVideoUrlTests : PhoneTest
+    {
+        [Fact]
+        public void Episode_addresses_resolve_to_stream_urls_and_failures_are_reported()
+        {
+            string url = null, badUrl = "unset";
+            Exception error = null, badError = null;
+            Emulator.Ui(() =>
+            {
+                var resolver = new GetVideoUrl();
+                resolver.GetUrl("http://media.sylevo.example/episode/500401", (u, cdn, oversea, e) => { url = u; error = e; });
+                resolver.GetUrl("http://media.sylevo.example/episode/1", (u, cdn, oversea, e) => { badUrl = u; badError = e; });
+            });
+            Assert.True(Emulator.WaitFor(() => (url != null || error != null) && badError != null, Patience));
+            Assert.Null(error);
+            Assert.Equal("http://media.sylevo.example/video/500401.mp4", url);
+            Assert.Null(badUrl);
+        }
+    }
+}
