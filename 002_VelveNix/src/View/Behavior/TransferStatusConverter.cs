@@ -46,7 +46,7 @@ namespace VelveNix.View.Behavior
                     case "WaitingForExternalPowerDueToBatterySaverMode":
                         res = "等待外部电源接入以关闭节电模式";
                         break;
-                    case "WaitingForNoneVoiceBlockingNetwork":
+                    case "WaitingForNonVoiceBlockingNetwork":
                         res = "等待网络无声提示";
                         break;
                     case "WaitingForWiFi":
