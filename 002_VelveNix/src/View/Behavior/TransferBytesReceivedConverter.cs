@@ -41,7 +41,7 @@ namespace VelveNix.View.Behavior
                 {
                     double mb = byteVal / 1024d;
                     //大于1MB
-                    double gb = mb / 1024d;
+                    decimal gb = (decimal)(mb / 1024d);
                     // Cuts to two decimals without rounding: "1.23456" becomes "1.23". If the text
                     // holds no '.', the whole string is used.
                     int index = gb.ToString().IndexOf('.');

@@ -27,7 +27,7 @@ namespace VelveNix.View.Behavior
                 {
                     var sizeInKBDouble = (double)sizeInByte / 1024;
                     var sizeInMBDouble = sizeInKBDouble / 1024;
-                    var sizeInMBString = sizeInMBDouble.ToString();
+                    var sizeInMBString = ((decimal)sizeInMBDouble).ToString();
                     var pos = sizeInMBString.IndexOf('.');
                     // Larger sizes, and sizes under 1 KB, are shown in MB cut to two decimals, not
                     // rounded. For example, 5,000,000 bytes is 4.76837158203125 MB, shown as
