@@ -1,7 +1,8 @@
 // The phone stand-in's own controls (no such type on a phone): what the host and the tests use to
 // play the OS and the user. It starts an application as the phone does, runs the UI thread, writes
 // what the phone would show (message boxes, toasts, launchers) to standard output, answers message
-// boxes, sets the reported network type, and raises the user's taps, clicks, keys and swipes.
+// boxes, sets the reported network type, and raises the user's taps, clicks, keys, swipes and
+// scrolls.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -380,6 +381,13 @@ namespace PhoneStandIn
         public static void Select(Selector selector, int index)
         {
             AsUser(() => selector.SelectedIndex = index);
+        }
+
+        /// <summary>The user flicks the list (the scroll viewer at or below the element) to its end.</summary>
+        public static void ScrollToEnd(UIElement element)
+        {
+            var viewer = Ui(() => element.SelfAndDescendants().OfType<ScrollViewer>().First());
+            AsUser(() => viewer.ScrollToVerticalOffset(viewer.ScrollableHeight));
         }
 
         public static void Slide(RangeBase slider, double value)

@@ -1,6 +1,7 @@
 // Stand-in for Silverlight data binding (System.Windows.Data): a {Binding} reads its path from the
-// DataContext (or Source), follows INotifyPropertyChanged, applies the converter and sets the
-// target; TwoWay bindings write the user's change back.
+// DataContext (or Source), follows INotifyPropertyChanged (and the dependency properties of a
+// DependencyObject source), applies the converter and sets the target property, or the dependency
+// property SetBinding names; TwoWay bindings write the user's change back.
 using System;
 using System.ComponentModel;
 using System.Globalization;
@@ -52,17 +53,20 @@ namespace System.Windows.Data
     {
         readonly FrameworkElement target;
         readonly string property;
+        readonly DependencyProperty targetDp;
         readonly Binding binding;
         readonly List<INotifyPropertyChanged> watched = new List<INotifyPropertyChanged>();
+        readonly List<DependencyObject> watchedObjects = new List<DependencyObject>();
         object leafOwner;
         PropertyInfo leafProperty;
         bool updating;
 
-        internal BindingExpression(FrameworkElement target, string property, Binding binding)
+        internal BindingExpression(FrameworkElement target, string property, Binding binding, DependencyProperty targetDp)
         {
             this.target = target;
             this.property = property;
             this.binding = binding;
+            this.targetDp = targetDp;
         }
 
         object Source
@@ -94,6 +98,11 @@ namespace System.Windows.Data
                 n.PropertyChanged -= SourceChanged;
             }
             watched.Clear();
+            foreach (var d in watchedObjects)
+            {
+                d.ValueChanged -= SourcePropertyChanged;
+            }
+            watchedObjects.Clear();
             leafOwner = null;
             leafProperty = null;
 
@@ -114,24 +123,38 @@ namespace System.Windows.Data
                         notify.PropertyChanged += SourceChanged;
                         watched.Add(notify);
                     }
+                    var source = value as DependencyObject;
+                    if (source != null && binding.Mode != BindingMode.OneTime)
+                    {
+                        source.ValueChanged += SourcePropertyChanged;
+                        watchedObjects.Add(source);
+                    }
                     leafOwner = value;
                     leafProperty = value.GetType().GetProperty(part);
                     value = leafProperty == null ? null : leafProperty.GetValue(value, null);
                 }
             }
-            var targetProperty = target.GetType().GetProperty(property);
-            if (targetProperty == null)
+            var targetProperty = targetDp == null ? target.GetType().GetProperty(property) : null;
+            if (targetProperty == null && targetDp == null)
             {
                 return;
             }
+            Type targetType = targetDp == null ? targetProperty.PropertyType : targetDp.PropertyType;
             if (binding.Converter != null)
             {
-                value = binding.Converter.Convert(value, targetProperty.PropertyType, binding.ConverterParameter, CultureInfo.CurrentCulture);
+                value = binding.Converter.Convert(value, targetType, binding.ConverterParameter, CultureInfo.CurrentCulture);
             }
             updating = true;
             try
             {
-                targetProperty.SetValue(target, Markup.XamlValues.Coerce(value, targetProperty.PropertyType), null);
+                if (targetDp != null)
+                {
+                    target.SetValue(targetDp, Markup.XamlValues.Coerce(value, targetType));
+                }
+                else
+                {
+                    targetProperty.SetValue(target, Markup.XamlValues.Coerce(value, targetType), null);
+                }
             }
             finally
             {
@@ -142,6 +165,14 @@ namespace System.Windows.Data
         void SourceChanged(object sender, PropertyChangedEventArgs e)
         {
             Refresh();
+        }
+
+        void SourcePropertyChanged(DependencyProperty dp)
+        {
+            if (Array.IndexOf(binding.Path.Path.Split('.'), dp.Name) >= 0)
+            {
+                Refresh();
+            }
         }
 
         internal void UpdateSource()

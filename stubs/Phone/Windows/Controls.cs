@@ -275,11 +275,56 @@ namespace System.Windows.Controls
 
     public class ScrollViewer : ContentControl
     {
-        public double VerticalOffset { get; private set; }
+        public static readonly DependencyProperty VerticalOffsetProperty =
+            DependencyProperty.Register("VerticalOffset", typeof(double), typeof(ScrollViewer), new PropertyMetadata(0.0));
+
+        public double VerticalOffset
+        {
+            get { return (double)GetValue(VerticalOffsetProperty); }
+            private set { SetValue(VerticalOffsetProperty, value); }
+        }
+
+        public double ScrollableHeight
+        {
+            get { return Scrollable; }
+        }
+
+        /// <summary>Nothing is measured: a plain scroll viewer's content is taken to fit, so it does not scroll.</summary>
+        internal virtual double Scrollable
+        {
+            get { return 0; }
+        }
 
         public void ScrollToVerticalOffset(double offset)
         {
-            VerticalOffset = offset;
+            VerticalOffset = Math.Max(0, Math.Min(offset, ScrollableHeight));
+        }
+    }
+
+    /// <summary>
+    /// The scroll viewer of a ListBox's template. Its VirtualizingStackPanel scrolls by items, so the
+    /// extent and the offset count items; the screen is taken to show four items at a time.
+    /// </summary>
+    internal sealed class ItemsScrollViewer : ScrollViewer
+    {
+        internal const int VisibleItems = 4;
+
+        readonly ItemsControl owner;
+
+        internal ItemsScrollViewer(ItemsControl owner)
+        {
+            this.owner = owner;
+        }
+
+        internal override double Scrollable
+        {
+            get { return Math.Max(0, owner.Containers.Count - VisibleItems); }
+        }
+
+        /// <summary>The items are the owner's: their parent stays the ListBox.</summary>
+        internal override IEnumerable<UIElement> VisualChildren
+        {
+            get { return owner.Containers; }
         }
     }
 
@@ -463,13 +508,41 @@ namespace System.Windows.Controls
 
     public class ListBox : Selector
     {
+        readonly ItemsScrollViewer scrollViewer;
+
+        public ListBox()
+        {
+            scrollViewer = new ItemsScrollViewer(this);
+            Adopt(scrollViewer);
+        }
+
         internal override UIElement MakeContainer(object item)
         {
             return new ListBoxItem();
         }
 
+        /// <summary>Scrolls the least that brings the item on screen.</summary>
         public void ScrollIntoView(object item)
         {
+            int index = Items.IndexOf(item);
+            if (index < 0)
+            {
+                return;
+            }
+            if (index < scrollViewer.VerticalOffset)
+            {
+                scrollViewer.ScrollToVerticalOffset(index);
+            }
+            else if (index >= scrollViewer.VerticalOffset + ItemsScrollViewer.VisibleItems)
+            {
+                scrollViewer.ScrollToVerticalOffset(index - ItemsScrollViewer.VisibleItems + 1);
+            }
+        }
+
+        /// <summary>The template's scroll viewer holds the items.</summary>
+        internal override IEnumerable<UIElement> VisualChildren
+        {
+            get { return new UIElement[] { scrollViewer }; }
         }
     }
 

@@ -151,7 +151,14 @@ namespace System.Windows
                 dp.Metadata.PropertyChangedCallback(this, args);
             }
             OnDependencyPropertyChanged(args);
+            if (ValueChanged != null)
+            {
+                ValueChanged(dp);
+            }
         }
+
+        /// <summary>A property's value changed: what lets a binding follow a DependencyObject source.</summary>
+        internal event Action<DependencyProperty> ValueChanged;
 
         internal virtual void OnDependencyPropertyChanged(DependencyPropertyChangedEventArgs e)
         {

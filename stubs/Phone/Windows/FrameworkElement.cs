@@ -239,12 +239,12 @@ namespace System.Windows
 
         public BindingExpressionBase SetBinding(DependencyProperty dp, Binding binding)
         {
-            return Bind(dp.Name, binding);
+            return Bind(dp.Name, binding, dp);
         }
 
-        internal BindingExpression Bind(string property, Binding binding)
+        internal BindingExpression Bind(string property, Binding binding, DependencyProperty dp = null)
         {
-            var expression = new BindingExpression(this, property, binding);
+            var expression = new BindingExpression(this, property, binding, dp);
             bindings[property] = expression;
             expression.Refresh();
             return expression;

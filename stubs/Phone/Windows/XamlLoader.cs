@@ -1,8 +1,9 @@
 // Stand-in for Silverlight's XAML reader behind Application.LoadComponent: creates the elements of a
 // component's XAML (not inside DataTemplates, which load on LoadContent), sets plain attribute
 // values, wires event attributes to the component's handler methods, fills x:Key resources and
-// ApplicationLifetimeObjects, resolves {StaticResource} and {Binding}, and registers names for
-// FindName. Attributes naming a property the stand-in does not have are passed over.
+// ApplicationLifetimeObjects, resolves {StaticResource} and {Binding} (attached properties too), and
+// registers names for FindName. Attributes naming a property the stand-in does not have are passed
+// over.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -433,6 +434,17 @@ namespace System.Windows.Markup
                 return;
             }
             var ext = MarkupExtension.Parse(value);
+            if (ext != null && ext.Name == "Binding")
+            {
+                // An attached property bound in XAML: its owner's field <Name>Property.
+                var field = owner.GetField(name.Substring(dot + 1) + "Property", BindingFlags.Public | BindingFlags.Static);
+                var fe = instance as FrameworkElement;
+                if (fe != null && field != null)
+                {
+                    fe.SetBinding((DependencyProperty)field.GetValue(null), MakeBinding(ext));
+                }
+                return;
+            }
             object resolved = ext != null ? Resolve(ext) : value;
             var type = setter.GetParameters()[1].ParameterType;
             setter.Invoke(null, new[] { instance, resolved is string ? XamlValues.Convert((string)resolved, type) : XamlValues.Coerce(resolved, type) });
