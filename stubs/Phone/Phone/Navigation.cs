@@ -223,9 +223,19 @@ namespace Microsoft.Phone.Controls
             get { return Content as PhoneApplicationPage; }
         }
 
+        /// <summary>The navigation requested last; a new request stops one still pending, as on the phone.</summary>
+        object pending;
+
         public bool Navigate(Uri source)
         {
-            Deployment.Current.Dispatcher.BeginInvoke(() => NavigateNow(source));
+            var request = pending = new object();
+            Deployment.Current.Dispatcher.BeginInvoke(() =>
+            {
+                if (request == pending)
+                {
+                    NavigateNow(source);
+                }
+            });
             return true;
         }
 
@@ -235,9 +245,10 @@ namespace Microsoft.Phone.Controls
             {
                 throw new InvalidOperationException("Cannot go back when CanGoBack is false.");
             }
+            var request = pending = new object();
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
-                if (!CanGoBack)
+                if (!CanGoBack || request != pending)
                 {
                     return;
                 }
