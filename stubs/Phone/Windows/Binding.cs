@@ -1,7 +1,8 @@
 // Stand-in for Silverlight data binding (System.Windows.Data): a {Binding} reads its path from the
-// DataContext (or Source), follows INotifyPropertyChanged (and the dependency properties of a
-// DependencyObject source), applies the converter and sets the target property, or the dependency
-// property SetBinding names; TwoWay bindings write the user's change back.
+// DataContext (or Source), follows the changes of the properties it reads (INotifyPropertyChanged,
+// or the dependency properties of a DependencyObject source), applies the converter and sets the
+// target property, or the dependency property SetBinding names; TwoWay bindings write the user's
+// change back.
 using System;
 using System.ComponentModel;
 using System.Globalization;
@@ -164,12 +165,18 @@ namespace System.Windows.Data
 
         void SourceChanged(object sender, PropertyChangedEventArgs e)
         {
-            Refresh();
+            SourceChanged(e.PropertyName);
         }
 
         void SourcePropertyChanged(DependencyProperty dp)
         {
-            if (Array.IndexOf(binding.Path.Path.Split('.'), dp.Name) >= 0)
+            SourceChanged(dp.Name);
+        }
+
+        /// <summary>Only a change of a property the path reads (an empty name: of every one) is read again.</summary>
+        void SourceChanged(string name)
+        {
+            if (string.IsNullOrEmpty(name) || Array.IndexOf(binding.Path.Path.Split('.'), name) >= 0)
             {
                 Refresh();
             }
