@@ -829,6 +829,7 @@ namespace VelveNix.ViewModel
                         IndexChannels.Add(new Channel(3, "纪录片"));
                         IndexChannels.Add(new Channel(9, "旅游"));
                         IndexChannels.Add(new Channel(11, "公开课"));
+                        IndexChannels.Add(new Channel(4999, "排行榜"));
                     }
             }
         }
