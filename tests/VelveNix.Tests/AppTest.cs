@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using Microsoft.Phone.Controls;
 using PhoneStandIn;
@@ -19,15 +21,35 @@ namespace VelveNix.Tests
             FreshProcess();
         }
 
-        /// <summary>A new process on the phone: the app's and the library's static state starts over.</summary>
+        /// <summary>The static fields of the app's assemblies as a new process has them.</summary>
+        static readonly Dictionary<FieldInfo, object> initialStatics = new Dictionary<FieldInfo, object>();
+
+        /// <summary>Taken when the tests load, before any of them has run the app.</summary>
+        [ModuleInitializer]
+        internal static void TakeInitialStatics()
+        {
+            var assemblies = new[] { typeof(VelveNix.App).Assembly, typeof(VelveNix.Library.Helper.LocalFileHelper).Assembly, typeof(LiveTilesTaskAgent.ScheduledAgent).Assembly };
+            foreach (var type in assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters && !t.IsDefined(typeof(CompilerGeneratedAttribute), false)))
+            {
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
+                {
+                    initialStatics[field] = field.GetValue(null);
+                }
+            }
+        }
+
+        /// <summary>A new process on the phone: the app's static state starts over (objects made anew).</summary>
         protected static void FreshProcess()
         {
-            foreach (var assembly in new[] { typeof(VelveNix.App).Assembly, typeof(VelveNix.Library.Helper.LocalFileHelper).Assembly })
+            foreach (var pair in initialStatics)
             {
-                foreach (var type in assembly.GetTypes().Where(t => t.TypeInitializer != null && !t.ContainsGenericParameters))
+                object value = pair.Value;
+                if (value != null && !(value is string) && !(value is Delegate) && !value.GetType().IsValueType)
                 {
-                    type.TypeInitializer.Invoke(null, null);
+                    value = Activator.CreateInstance(value.GetType());
                 }
+                pair.Key.SetValue(null, value);
             }
         }
 
