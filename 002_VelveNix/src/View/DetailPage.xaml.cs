@@ -349,6 +349,7 @@ namespace VelveNix.View
                 // directly, so it must be set.
                 GoAndCheckAlbumExist(avm.CurrentAlbum.Id, avm.CurrentAlbum.CategoryId);//移动至gotoPage
                 avm.DetailData = avm.CurrentAlbum.SmallEpisodeCollection;
+                avm.FetchMoreDataCommandAlbums.Execute(null);
 
                 // App.HubImage receives this page's cover image control.
                 App.HubImage = imgImg;
@@ -1327,6 +1328,7 @@ namespace VelveNix.View
                             avm.SmallCurrentAlbum = smallAlbum;
                             InitCurrentAlbum(album);
                             avm.DetailData = album.SmallEpisodeCollection;
+                            avm.FetchMoreDataCommandAlbums.Execute(null);
                             // The tile path shows the episode-count panel only for category 4; the
                             // hub path also does so for 3 and 9.
                             if (smallAlbum.CategoryId == 4 && smallAlbum.EpisodeCount != 1)
@@ -1364,6 +1366,7 @@ namespace VelveNix.View
                             avm.SmallCurrentAlbum = smallAlbum;
                             InitCurrentAlbum(album);
                             avm.DetailData = album.SmallEpisodeCollection;
+                            avm.FetchMoreDataCommandAlbums.Execute(null);
                             if (smallAlbum.CategoryId == 4 && smallAlbum.EpisodeCount != 1)
                             {
                                 EpisodeCountPanle.Visibility = Visibility.Visible;
