@@ -198,7 +198,6 @@ namespace VelveNix.View
                         App.albumIdFromShellTile = a1;
                         App.cateIdFromShellTile = b1;
 
-                        GoAndCheckAlbumExist(Utility.ToInt32(App.albumIdFromShellTile), Utility.ToInt32(App.cateIdFromShellTile));//移动至gotoPage
                         App.VvData.PlayLog_From_Type = "16";
                         App.VvData.PlayLog_From_Sub_Type = "1";
                         GotoPageFromShellTile();
@@ -252,7 +251,6 @@ namespace VelveNix.View
                         App.albumIdFromNewHub = a11;
                         App.cateIdFromNewHub = b11;
 
-                        GoAndCheckAlbumExist(Utility.ToInt32(App.albumIdFromNewHub), Utility.ToInt32(App.cateIdFromNewHub));//移动至gotoPage
                         CheckPintoStart2();
 
                         GotoPageFromNewHub();
@@ -1329,6 +1327,7 @@ namespace VelveNix.View
                             InitCurrentAlbum(album);
                             avm.DetailData = album.SmallEpisodeCollection;
                             avm.FetchMoreDataCommandAlbums.Execute(null);
+                            GoAndCheckAlbumExist(Utility.ToInt32(App.albumIdFromShellTile), Utility.ToInt32(App.cateIdFromShellTile));//移动至gotoPage
                             // The tile path shows the episode-count panel only for category 4; the
                             // hub path also does so for 3 and 9.
                             if (smallAlbum.CategoryId == 4 && smallAlbum.EpisodeCount != 1)
@@ -1367,6 +1366,7 @@ namespace VelveNix.View
                             InitCurrentAlbum(album);
                             avm.DetailData = album.SmallEpisodeCollection;
                             avm.FetchMoreDataCommandAlbums.Execute(null);
+                            GoAndCheckAlbumExist(Utility.ToInt32(App.albumIdFromNewHub), Utility.ToInt32(App.cateIdFromNewHub));//移动至gotoPage
                             if (smallAlbum.CategoryId == 4 && smallAlbum.EpisodeCount != 1)
                             {
                                 EpisodeCountPanle.Visibility = Visibility.Visible;
