@@ -300,9 +300,10 @@ namespace VelveNix.View
                         RemoveTransferRequest(transfer.RequestId);
 
                         // The last path segment is the file name, and the part before the first
-                        // '.' is the tv id, e.g. "...\\12345.mp4" gives "12345.mp4" and 12345.
-                        string transferid = transfer.DownloadLocation.OriginalString.Split('\\').Last();
-                        string transferFile = transfer.DownloadLocation.OriginalString.Split('\\').Last();
+                        // '.' is the tv id, e.g. "shared/transfers/12345.mp4" gives "12345.mp4"
+                        // and 12345.
+                        string transferid = transfer.DownloadLocation.OriginalString.Split('/').Last();
+                        string transferFile = transfer.DownloadLocation.OriginalString.Split('/').Last();
 
                         using (IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication())
                         {
@@ -319,7 +320,7 @@ namespace VelveNix.View
                             }
                             else
                             {
-                                isoStore.MoveFile(transfer.DownloadLocation.OriginalString, folder + @"\" + transferid);
+                                isoStore.MoveFile(transfer.DownloadLocation.OriginalString, folder + "/" + transferid);
                             }
                         }
                         //读取单个Album
@@ -741,7 +742,7 @@ namespace VelveNix.View
                 if (item.IsDownloadingVideoChecked)
                 {
 
-                    string transferFile = item.TransferRequest.DownloadLocation.OriginalString.Split('\\').Last();
+                    string transferFile = item.TransferRequest.DownloadLocation.OriginalString.Split('/').Last();
                     // The tv id comes from the download file name, as in ProcessTransfer.
                     int tvid = Utility.ToInt32(transferFile.Split('.').First());
                     // The before-download record is deleted before the transfer is removed from
