@@ -25,7 +25,8 @@ namespace VelveNix.Model
 
         /// <summary>
         /// One SmallAlbum per album record under root; other children (the history file's
-        /// "someAlbum" seeds) are skipped. First_Tv_ID is the record's episode tv_id.
+        /// "someAlbum" seeds) are skipped. First_Tv_ID is the record's episode tv_id and
+        /// DownloadedVideoTitle its tv_name.
         /// </summary>
         public static ObservableCollection<SmallAlbum> GetHisSmallAlbumCollection(XElement root)
         {
@@ -40,6 +41,7 @@ namespace VelveNix.Model
                 album.TvSets = Utility.ToInt32(item.Element("TvSets").Value);
                 album.EpisodeCount = Utility.ToInt32(item.Element("episode_count").Value);
                 album.First_Tv_ID = Utility.ToInt32(item.Element("episodes").Element("episode").Element("tv_id").Value);
+                album.DownloadedVideoTitle = item.Element("episodes").Element("episode").Element("tv_name").Value;
                 albums.Add(album);
             }
             return albums;
