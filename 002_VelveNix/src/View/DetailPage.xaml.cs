@@ -1151,6 +1151,7 @@ namespace VelveNix.View
                     }
                     downloadButton.IsEnabled = true;
 
+                    downloadButton.Click -= new EventHandler(downloadButton_Click);
                     downloadButton.Click += new EventHandler(downloadButton_Click);
                 }
             }
@@ -1175,6 +1176,7 @@ namespace VelveNix.View
                     ApplicationBar.Buttons.Add(downloadButton);
                 }
                 downloadButton.IsEnabled = true;
+                downloadButton.Click -= new EventHandler(downloadButton_Click);
                 downloadButton.Click += new EventHandler(downloadButton_Click);
             }
         }
