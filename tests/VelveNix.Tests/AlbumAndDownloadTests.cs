@@ -56,10 +56,7 @@ namespace VelveNix.Tests
         [Fact]
         public void Tile_launch_opens_the_album_at_its_resume_point()
         {
-            // Episode 5 was watched to the end earlier, as the player records it.
-            LocalFileHelper.HistoryAdd(new XElement("album", new XElement("album_id", 100004), new XElement("category_id", 2),
-                new XElement("episodes", new XElement("episode", new XElement("order", 5), new XElement("tv_id", 500405),
-                    new XElement("tv_name", "青石巷 第5集"), new XElement("played_time", 2700), new XElement("desc", PromtMessage.MsgHistoryDesc)))));
+            Watched(100004, 2, 5, "青石巷 第5集", 2700, PromtMessage.MsgHistoryDesc);
 
             var detail = OpenFromTile(Tile);
             Assert.Equal(12, Emulator.Ui(() => Named<ListBox>(detail, "lbEpisodeList").Items.Count));
@@ -71,9 +68,11 @@ namespace VelveNix.Tests
         [Fact]
         public void Hub_item_opens_its_album()
         {
+            Watched(100017, 6, 2, "快乐周末 第2集", 30, PromtMessage.MsgLessOneMinuters);
             var detail = OpenFromTile("/View/DetailPage.xaml?FromNewHub=NewHub100017_6");
             Assert.Equal("快乐周末", Emulator.Ui(() => Named<DynamicTextBlock>(detail, "PageTitle").Text));
             Assert.Equal(8, Emulator.Ui(() => Named<ListBox>(detail, "lbEpisodeList").Items.Count));
+            Assert.Equal("快乐周末 ...\n观看少于1分钟", Emulator.Ui(() => Named<TextBlock>(detail, "ShowPlayTime").Text));
             Assert.Equal(Visibility.Visible, Emulator.Ui(() => Named<FrameworkElement>(detail, "GuestPanel").Visibility));
             Assert.Null(Button(detail, "固定到桌面"));
         }
@@ -223,6 +222,14 @@ namespace VelveNix.Tests
             Assert.Equal(2, Emulator.Shown.Count(s => s == "MessageBox: " + PromtMessage.NetworkIsNotVilable));
             Assert.DoesNotContain(Emulator.Shown, s => s.StartsWith("Email:"));
             Assert.Same(detail, Emulator.Ui(() => Emulator.Frame.Content));
+        }
+
+        /// <summary>A play record as the player leaves it when the user stops watching.</summary>
+        static void Watched(int albumId, int categoryId, int order, string tvName, int seconds, string desc)
+        {
+            LocalFileHelper.HistoryAdd(new XElement("album", new XElement("album_id", albumId), new XElement("category_id", categoryId),
+                new XElement("episodes", new XElement("episode", new XElement("order", order), new XElement("tv_id", 500000 + albumId % 1000 * 100 + order),
+                    new XElement("tv_name", tvName), new XElement("played_time", seconds), new XElement("desc", desc)))));
         }
 
         static DetailPage OpenFromList(string category, string title)
