@@ -2076,10 +2076,10 @@ namespace VelveNix.View
 
                     }
                 }
-                else
-                {
-                    IsFirst = false;
-                }
+            }
+            else
+            {
+                IsFirst = false;
             }
 
             // Save the accelerometer input for the next frame.
