@@ -163,7 +163,7 @@ namespace VelveNix.Tests
         }
 
         [Fact]
-        public void Shaking_records_the_history_then_changes_the_video()
+        public void Shaking_a_film_records_the_history_then_plays_a_recommendation()
         {
             Start(Film);
             var media = Play(WaitForPage<DetailPage>());
@@ -177,6 +177,24 @@ namespace VelveNix.Tests
             Emulator.Shake(-1.5f, -1, 1);
             Assert.True(Until(() => Prompt(player) == PromtMessage.MsgSingle));
             Playing(player, "500301");
+        }
+
+        [Fact]
+        public void Shaking_a_series_loads_its_next_episode()
+        {
+            // The skip notice was shown on an earlier run.
+            NetworkCheck.UpdateNotifyRemindType2(NetworkHelper.Remind_EveryTime);
+            NetworkCheck.UpdateNotifyRemindType2(NetworkHelper.Remind_EveryTime);
+            Start(Series);
+            Play(WaitForPage<DetailPage>());
+            var player = (Player)Emulator.Frame.Content;
+            Assert.Equal(PromtMessage.MsgShake, Prompt(player));
+            Emulator.Shake(0, 0, -1);
+            Emulator.Shake(1.5f, 1, 0);
+            Assert.True(Until(() => Record(500401) != null));
+            Emulator.Shake(-1.5f, -1, 1);
+            Playing(player, "500402");
+            Assert.Equal(PromtMessage.MsgMulti, Prompt(player));
         }
 
         [Fact]
