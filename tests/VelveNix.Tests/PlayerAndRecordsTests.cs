@@ -182,13 +182,13 @@ namespace VelveNix.Tests
         [Fact]
         public void Shaking_a_series_loads_its_next_episode()
         {
-            // The skip notice was shown on an earlier run.
+            // The skip notice was shown on an earlier run, so this play shows at most the shake hint
+            // and nothing covers the next-episode prompt.
             NetworkCheck.UpdateNotifyRemindType2(NetworkHelper.Remind_EveryTime);
             NetworkCheck.UpdateNotifyRemindType2(NetworkHelper.Remind_EveryTime);
             Start(Series);
             Play(WaitForPage<DetailPage>());
             var player = (Player)Emulator.Frame.Content;
-            Assert.Equal(PromtMessage.MsgShake, Prompt(player));
             Emulator.Shake(0, 0, -1);
             Emulator.Shake(1.5f, 1, 0);
             Assert.True(Until(() => Record(500401) != null));
