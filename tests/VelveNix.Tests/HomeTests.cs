@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Net;
 using Microsoft.Phone.Notification;
 using Microsoft.Phone.Scheduler;
 using Microsoft.Phone.Shell;
@@ -94,6 +95,26 @@ namespace VelveNix.Tests
             }
             Assert.IsType<QuitException>(Emulator.Terminated);
             Assert.Contains("MessageBox: 服务器维护中", Emulator.Shown);
+        }
+
+        [Fact]
+        public void An_unreachable_server_shows_the_search_error_panel()
+        {
+            StartAtHome();
+            var proxy = WebRequest.DefaultWebProxy;
+            // Nothing listens on port 1: every request is refused.
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
+            try
+            {
+                Emulator.Navigate("/View/SearchResult.xaml?searchkey=" + Utility.ToUTF8("青石巷"));
+                var result = WaitForPage<SearchResult>();
+                var panel = Named<System.Windows.UIElement>(result, "DataErrGrid");
+                Assert.True(Until(() => panel.Visibility == System.Windows.Visibility.Visible));
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
         }
     }
 }
