@@ -346,16 +346,6 @@ namespace PhoneStandIn
             Microsoft.Devices.Sensors.Accelerometer.Report(x, y, z);
         }
 
-        public static void Hold(UIElement element)
-        {
-            AsUser(() => element.RaiseHold());
-        }
-
-        public static void DoubleTap(UIElement element)
-        {
-            AsUser(() => element.RaiseDoubleTap());
-        }
-
         public static void MouseDown(UIElement element)
         {
             AsUser(() => element.RaiseMouseLeftButtonDown());
@@ -406,15 +396,6 @@ namespace PhoneStandIn
             });
         }
 
-        public static void Focus(UIElement element, bool focused)
-        {
-            AsUser(() =>
-            {
-                if (focused) element.RaiseGotFocus();
-                else element.RaiseLostFocus();
-            });
-        }
-
         public static void Select(Selector selector, int index)
         {
             AsUser(() => selector.SelectedIndex = index);
@@ -425,11 +406,6 @@ namespace PhoneStandIn
         {
             var viewer = Ui(() => element.SelfAndDescendants().OfType<ScrollViewer>().First());
             AsUser(() => viewer.ScrollToVerticalOffset(viewer.ScrollableHeight));
-        }
-
-        public static void Slide(RangeBase slider, double value)
-        {
-            AsUser(() => slider.Value = value);
         }
 
         /// <summary>The hardware Back key.</summary>

@@ -116,5 +116,21 @@ namespace VelveNix.Tests
                 WebRequest.DefaultWebProxy = proxy;
             }
         }
+
+        [Fact]
+        public void First_run_introduction_swipes_away_and_offers_the_start_tile()
+        {
+            var home = StartAtHome();
+            var intro = Named<System.Windows.UIElement>(home, "IntroductionGrid");
+            Assert.Equal(System.Windows.Visibility.Visible, Emulator.Ui(() => intro.Visibility));
+            var pivot = Emulator.Find<Microsoft.Phone.Controls.Pivot>(intro, p => true);
+            var pages = Emulator.Ui(() => pivot.Items.Cast<System.Windows.UIElement>().ToList());
+
+            // A swipe to the left on the last page closes it.
+            Emulator.Swipe(pages[1], -500);
+
+            Assert.True(Until(() => intro.Visibility == System.Windows.Visibility.Collapsed && home.ApplicationBar.IsVisible));
+            Assert.True(Until(() => ShellTile.ActiveTiles.Any(t => t.NavigationUri.OriginalString == "/MainPage.xaml")));
+        }
     }
 }

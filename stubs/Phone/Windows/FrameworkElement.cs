@@ -77,7 +77,6 @@ namespace System.Windows
         public double Opacity { get; set; } = 1.0;
 
         public event EventHandler<GestureEventArgs> Tap;
-        public event EventHandler<GestureEventArgs> DoubleTap;
         public event EventHandler<GestureEventArgs> Hold;
         public event EventHandler<ManipulationStartedEventArgs> ManipulationStarted;
         public event EventHandler<ManipulationDeltaEventArgs> ManipulationDelta;
@@ -154,15 +153,12 @@ namespace System.Windows
         }
 
         internal void RaiseTap(Point position) { RaiseRouted(e => e.Tap, new GestureEventArgs { Position = position }); }
-        internal void RaiseDoubleTap() { RaiseRouted(e => e.DoubleTap, new GestureEventArgs()); }
-        internal void RaiseHold() { RaiseRouted(e => e.Hold, new GestureEventArgs()); }
         internal void RaiseMouseLeftButtonDown() { RaiseRouted(e => e.MouseLeftButtonDown, new MouseButtonEventArgs()); }
         internal void RaiseMouseEnter() { if (MouseEnter != null) MouseEnter(this, new MouseEventArgs { OriginalSource = this }); }
         internal void RaiseMouseLeave() { if (MouseLeave != null) MouseLeave(this, new MouseEventArgs { OriginalSource = this }); }
         internal void RaiseKeyDown(Key key) { RaiseWithClassHandlers(e => e.KeyDown, new KeyEventArgs(key)); }
         internal void RaiseKeyUp(Key key) { RaiseRouted(e => e.KeyUp, new KeyEventArgs(key)); }
         internal void RaiseGotFocus() { RaiseWithClassHandlers(e => e.GotFocus, new RoutedEventArgs()); }
-        internal void RaiseLostFocus() { RaiseRouted(e => e.LostFocus, new RoutedEventArgs()); }
 
         internal void RaiseManipulation(double velocityX)
         {
