@@ -129,8 +129,9 @@ namespace VelveNix.Tests
             // A swipe to the left on the last page closes it.
             Emulator.Swipe(pages[1], -500);
 
-            Assert.True(Until(() => intro.Visibility == System.Windows.Visibility.Collapsed && home.ApplicationBar.IsVisible));
+            // The offer to pin comes once the app bar is back; pinning then leaves the app.
             Assert.True(Until(() => ShellTile.ActiveTiles.Any(t => t.NavigationUri.OriginalString == "/MainPage.xaml")));
+            Assert.Equal(System.Windows.Visibility.Collapsed, Emulator.Ui(() => intro.Visibility));
         }
     }
 }
