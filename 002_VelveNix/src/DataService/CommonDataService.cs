@@ -59,41 +59,64 @@ namespace VelveNix.DataService
         }
 
         /// <summary>
-        /// result(version, changes, download_url, update_type). Any other respcode means the
-        /// service is paused: the exception's Message is PromtMessage.PauseService and
-        /// Data["message"] holds result/message.
+        /// Requests the document and parses it; a transport, XML or parse error reaches complete
+        /// instead of a result.
         /// </summary>
-        public static void GetApplicationVersionInfo(Uri uri, Action<AppVersion, Exception> complete)
+        private static void Load<T>(Uri uri, Func<XDocument, T> parse, Action<T, Exception> complete) where T : class
         {
             GetXmlData(uri, (doc, exception) =>
             {
-                AppVersion appVersion = null;
+                T result = null;
                 if (exception == null)
                 {
                     try
                     {
-                        XElement result = XmlDataPraser.GetResultNode(doc);
-                        if (XmlDataPraser.GetHeaderNode(doc).Element("respcode").Value == ResponseCode.Success)
-                        {
-                            appVersion = new AppVersion();
-                            appVersion.Version = result.Element("version").Value;
-                            appVersion.Changes = result.Element("changes").Value;
-                            appVersion.DownLoadUrl = result.Element("download_url").Value;
-                            appVersion.UpdateType = result.Element("update_type").Value;
-                        }
-                        else
-                        {
-                            exception = new Exception(PromtMessage.PauseService);
-                            exception.Data["message"] = result.Element("message").Value;
-                        }
+                        result = parse(doc);
                     }
                     catch (Exception ex)
                     {
                         exception = ex;
                     }
                 }
-                complete(appVersion, exception);
+                complete(result, exception);
             });
+        }
+
+        /// <summary>
+        /// The result node of an answer with respcode "0"; any other code throws error.
+        /// </summary>
+        private static XElement GetSuccessResult(XDocument doc, string error)
+        {
+            if (XmlDataPraser.GetHeaderNode(doc).Element("respcode").Value != ResponseCode.Success)
+            {
+                throw new Exception(error);
+            }
+            return XmlDataPraser.GetResultNode(doc);
+        }
+
+        /// <summary>
+        /// result(version, changes, download_url, update_type). Any other respcode means the
+        /// service is paused: the exception's Message is PromtMessage.PauseService and
+        /// Data["message"] holds result/message.
+        /// </summary>
+        public static void GetApplicationVersionInfo(Uri uri, Action<AppVersion, Exception> complete)
+        {
+            Load(uri, doc =>
+            {
+                XElement result = XmlDataPraser.GetResultNode(doc);
+                if (XmlDataPraser.GetHeaderNode(doc).Element("respcode").Value != ResponseCode.Success)
+                {
+                    Exception paused = new Exception(PromtMessage.PauseService);
+                    paused.Data["message"] = result.Element("message").Value;
+                    throw paused;
+                }
+                AppVersion appVersion = new AppVersion();
+                appVersion.Version = result.Element("version").Value;
+                appVersion.Changes = result.Element("changes").Value;
+                appVersion.DownLoadUrl = result.Element("download_url").Value;
+                appVersion.UpdateType = result.Element("update_type").Value;
+                return appVersion;
+            }, complete);
         }
 
         /// <summary>
@@ -101,32 +124,11 @@ namespace VelveNix.DataService
         /// </summary>
         public static void GetAlbumInfo(Uri uri, Action<Album, SmallAlbum, Exception> complete)
         {
-            GetXmlData(uri, (doc, exception) =>
+            Load(uri, doc =>
             {
-                Album album = null;
-                SmallAlbum smallAlbum = null;
-                if (exception == null)
-                {
-                    try
-                    {
-                        if (XmlDataPraser.GetHeaderNode(doc).Element("respcode").Value == ResponseCode.Success)
-                        {
-                            XElement item = XmlDataPraser.GetResultNode(doc).Element("album");
-                            album = GetAlbum(item);
-                            smallAlbum = GetSmallAlbum(item);
-                        }
-                        else
-                        {
-                            exception = new Exception(ResponseCode.RequestAlbumDataError);
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        exception = ex;
-                    }
-                }
-                complete(album, smallAlbum, exception);
-            });
+                XElement item = GetSuccessResult(doc, ResponseCode.RequestAlbumDataError).Element("album");
+                return Tuple.Create(GetAlbum(item), GetSmallAlbum(item));
+            }, (albums, exception) => complete(albums == null ? null : albums.Item1, albums == null ? null : albums.Item2, exception));
         }
 
         /// <summary>
@@ -135,29 +137,7 @@ namespace VelveNix.DataService
         /// </summary>
         public static void GetChannelAlbumCollection(Uri uri, Action<AlbumPage, Exception> complete)
         {
-            GetXmlData(uri, (doc, exception) =>
-            {
-                AlbumPage albumPage = null;
-                if (exception == null)
-                {
-                    try
-                    {
-                        if (XmlDataPraser.GetHeaderNode(doc).Element("respcode").Value == ResponseCode.Success)
-                        {
-                            albumPage = GetAlbumPage(XmlDataPraser.GetResultNode(doc));
-                        }
-                        else
-                        {
-                            exception = new Exception(ResponseCode.RequestAlbumDataError);
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        exception = ex;
-                    }
-                }
-                complete(albumPage, exception);
-            });
+            Load(uri, doc => GetAlbumPage(GetSuccessResult(doc, ResponseCode.RequestAlbumDataError)), complete);
         }
 
         /// <summary>
@@ -166,36 +146,18 @@ namespace VelveNix.DataService
         /// </summary>
         public static void GetSearchAlbumCollection(Uri uri, Action<AlbumPage, Exception> complete)
         {
-            GetXmlData(uri, (doc, exception) =>
+            Load(uri, doc =>
             {
-                AlbumPage albumPage = null;
-                if (exception == null)
+                if (XmlDataPraser.GetHeaderNode(doc).Element("respcode").Value == ResponseCode.NoRearchResult)
                 {
-                    try
-                    {
-                        string respcode = XmlDataPraser.GetHeaderNode(doc).Element("respcode").Value;
-                        if (respcode == ResponseCode.Success)
-                        {
-                            albumPage = GetAlbumPage(XmlDataPraser.GetResultNode(doc));
-                            albumPage.SearchResultMessage = string.Format(PromtMessage.SearchResultMessage, albumPage.AlbumCount);
-                        }
-                        else if (respcode == ResponseCode.NoRearchResult)
-                        {
-                            albumPage = GetAlbumPage(XmlDataPraser.GetResultNode(doc));
-                            albumPage.SearchResultMessage = PromtMessage.NoSearchResultMessage;
-                        }
-                        else
-                        {
-                            exception = new Exception(ResponseCode.RequestAlbumDataError);
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        exception = ex;
-                    }
+                    AlbumPage popular = GetAlbumPage(XmlDataPraser.GetResultNode(doc));
+                    popular.SearchResultMessage = PromtMessage.NoSearchResultMessage;
+                    return popular;
                 }
-                complete(albumPage, exception);
-            });
+                AlbumPage albumPage = GetAlbumPage(GetSuccessResult(doc, ResponseCode.RequestAlbumDataError));
+                albumPage.SearchResultMessage = string.Format(PromtMessage.SearchResultMessage, albumPage.AlbumCount);
+                return albumPage;
+            }, complete);
         }
 
         /// <summary>
@@ -203,33 +165,15 @@ namespace VelveNix.DataService
         /// </summary>
         public static void GetSearchHotKeys(Uri uri, Action<ObservableCollection<string>, Exception> complete)
         {
-            GetXmlData(uri, (doc, exception) =>
+            Load(uri, doc =>
             {
-                ObservableCollection<string> hotKeys = null;
-                if (exception == null)
+                ObservableCollection<string> hotKeys = new ObservableCollection<string>();
+                foreach (XElement item in GetSuccessResult(doc, ResponseCode.RequestError).Elements("hot_key"))
                 {
-                    try
-                    {
-                        if (XmlDataPraser.GetHeaderNode(doc).Element("respcode").Value == ResponseCode.Success)
-                        {
-                            hotKeys = new ObservableCollection<string>();
-                            foreach (XElement item in XmlDataPraser.GetResultNode(doc).Elements("hot_key"))
-                            {
-                                hotKeys.Add(item.Value);
-                            }
-                        }
-                        else
-                        {
-                            exception = new Exception(ResponseCode.RequestError);
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        exception = ex;
-                    }
+                    hotKeys.Add(item.Value);
                 }
-                complete(hotKeys, exception);
-            });
+                return hotKeys;
+            }, complete);
         }
 
         /// <summary>
