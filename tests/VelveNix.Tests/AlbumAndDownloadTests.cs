@@ -31,6 +31,8 @@ namespace VelveNix.Tests
             var detail = OpenFromList("电视剧", "青石巷");
             Assert.Equal("青石巷", Emulator.Ui(() => Named<DynamicTextBlock>(detail, "PageTitle").Text));
             Assert.Equal(12, Emulator.Ui(() => Named<ListBox>(detail, "lbEpisodeList").Items.Count));
+            Assert.Equal("2012", Emulator.Ui(() => Named<TextBlock>(detail, "txtYear").Text));
+            Assert.Equal("一条老巷里几户人家的悲欢离合。", Emulator.Ui(() => Named<TextBlock>(detail, "txtDescription").Text));
 
             Emulator.Tap(Text(detail, "第3集"));
             WaitForPage<Player>();
