@@ -29,7 +29,17 @@ namespace PhoneStandIn
         public static TextWriter Output { get; set; } = Console.Out;
 
         /// <summary>The network type the phone reports (WiFi unless a test sets another).</summary>
-        public static NetworkInterfaceType NetworkType { get; set; } = NetworkInterfaceType.Wireless80211;
+        public static NetworkInterfaceType NetworkType
+        {
+            get { return networkType; }
+            set
+            {
+                networkType = value;
+                Microsoft.Phone.BackgroundTransfer.BackgroundTransferService.NetworkChanged();
+            }
+        }
+
+        static NetworkInterfaceType networkType = NetworkInterfaceType.Wireless80211;
 
         /// <summary>The capabilities the app's manifest declares; null lets everything through.</summary>
         public static ICollection<string> Capabilities { get; set; }

@@ -98,11 +98,11 @@ namespace VelveNix.Tests
 
             // The user backs out of the Weibo sign-in, then signs in.
             WeiboSdk.PageViews.AuthenticationView.OBrowserCancelled = null;
+            WeiboSdk.PageViews.AuthenticationView.SignInAnswer = null;
             Emulator.Click(Menu(detail, "分享到微博"));
             Assert.True(Until(() => WeiboSdk.PageViews.AuthenticationView.OBrowserCancelled != null));
             Emulator.RunUntilIdle(Patience);
             Assert.Same(detail, Emulator.Ui(() => Emulator.Frame.Content));
-            WeiboSdk.PageViews.AuthenticationView.SignInAnswer = WeiboSdk.SdkErrCode.Success;
             Emulator.Click(Menu(detail, "分享到微博"));
             var share = WaitForPage<Share>();
             Emulator.Click(Emulator.Ui(() => share.ApplicationBar.Buttons.Cast<ApplicationBarIconButton>().Single()));
@@ -176,7 +176,7 @@ namespace VelveNix.Tests
         }
 
         [Fact]
-        public void A_single_episode_album_downloads_from_its_page_once_and_a_waiting_download_can_be_deleted()
+        public void A_single_episode_album_downloads_from_its_page_once_and_a_waiting_download_is_deleted_or_starts_on_wifi()
         {
             var detail = OpenFromList("电影", "远山的回声");
             Emulator.Tap(Named<UIElement>(detail, "PlayImage"));
@@ -205,6 +205,21 @@ namespace VelveNix.Tests
             Emulator.Click(Button(offline, "删除"));
             Assert.True(Until(() => !BackgroundTransferService.Requests.Any()));
             Assert.Null(BackgroundFileHelper.GetAlbumsFromAlbumid2(100001));
+
+            // Downloaded again, it starts once the phone is on Wi-Fi and is filed.
+            Emulator.Back();
+            Emulator.Tap((UIElement)Text(WaitForPage<MainPage>(), "电影").Parent);
+            Emulator.Tap((UIElement)Text(WaitForPage<IndexSecondPage>(), "远山的回声").Parent);
+            Emulator.Click(Button(WaitForPage<DetailPage>(), "离线"));
+            Assert.True(Until(() => BackgroundTransferService.Requests.Any()));
+            Emulator.Back();
+            WaitForPage<IndexSecondPage>();
+            Emulator.Back();
+            Emulator.Tap(Named<UIElement>(WaitForPage<MainPage>(), "DownloadGrid"));
+            list = Named<ListBox>(WaitForPage<OfflineDownloadPage>(), "lbDownloads");
+            Emulator.NetworkType = NetworkInterfaceType.Wireless80211;
+            Assert.True(Until(() => list.Items.Count == 1 && !BackgroundTransferService.Requests.Any()));
+            Assert.NotNull(Text(list, "远山的回声"));
         }
 
         [Fact]

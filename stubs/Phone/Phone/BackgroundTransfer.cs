@@ -1,8 +1,9 @@
 // Stand-in for Microsoft.Phone.BackgroundTransfer, a small working replacement: Add starts a real
 // download of the request's URL (through the same proxy setting as the app) into the request's
 // DownloadLocation in isolated storage, and raises progress and status changes (Completed,
-// StatusCode) on the UI thread. As on the phone, Requests hands out new request objects each time
-// and a transfer stays listed until it is removed.
+// StatusCode) on the UI thread. As on the phone, Requests hands out new request objects each time,
+// a transfer stays listed until it is removed, and one waiting for Wi-Fi starts once the network
+// type the stand-in reports (Emulator.NetworkType) is Wi-Fi or Ethernet.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -152,15 +153,42 @@ namespace Microsoft.Phone.BackgroundTransfer
                 }
                 transfers.Add(t);
             }
-            bool onWifi = Emulator.NetworkType == Net.NetworkInformation.NetworkInterfaceType.Wireless80211
-                || Emulator.NetworkType == Net.NetworkInformation.NetworkInterfaceType.Ethernet;
-            if (!onWifi && (t.Preferences & TransferPreferences.AllowCellular) == 0)
+            if (!OnWifi && (t.Preferences & TransferPreferences.AllowCellular) == 0)
             {
                 t.Status = TransferStatus.WaitingForWiFi;
                 return;
             }
             t.Status = TransferStatus.Transferring;
             ThreadPool.QueueUserWorkItem(_ => Download(t));
+        }
+
+        static bool OnWifi
+        {
+            get
+            {
+                return Emulator.NetworkType == Net.NetworkInformation.NetworkInterfaceType.Wireless80211
+                    || Emulator.NetworkType == Net.NetworkInformation.NetworkInterfaceType.Ethernet;
+            }
+        }
+
+        /// <summary>As the OS does once the phone is on Wi-Fi: the transfers waiting for it start.</summary>
+        internal static void NetworkChanged()
+        {
+            List<Transfer> waiting;
+            lock (transfers) { waiting = transfers.Where(t => t.Status == TransferStatus.WaitingForWiFi).ToList(); }
+            if (!OnWifi || waiting.Count == 0)
+            {
+                return;
+            }
+            Deployment.Current.Dispatcher.BeginInvoke(() =>
+            {
+                foreach (var t in waiting.Where(t => !t.Cancelled))
+                {
+                    t.Status = TransferStatus.Transferring;
+                    t.Raise(true);
+                    ThreadPool.QueueUserWorkItem(_ => Download(t));
+                }
+            });
         }
 
         public static void Remove(BackgroundTransferRequest request)

@@ -1,6 +1,6 @@
 // Stand-in for WeiboSdk's login page (/WeiboSdk;component/PageViews/AuthenticationView.xaml): no
-// browser; when shown it answers with what a test set (PageViews.AuthenticationView.SignInAnswer),
-// or, when nothing is set, as a user who backs out of the login.
+// browser; when shown it answers as a user who signs in, or with what a test set
+// (PageViews.AuthenticationView.SignInAnswer; null: the user backs out of the login).
 using System;
 using System.Windows;
 using System.Windows.Navigation;
@@ -17,7 +17,7 @@ namespace WeiboSdk
             public static EventHandler OBrowserCancelled;
 
             /// <summary>What the next login answers (no such member in the SDK); null: the user cancels.</summary>
-            public static SdkErrCode? SignInAnswer;
+            public static SdkErrCode? SignInAnswer = SdkErrCode.Success;
         }
     }
 
@@ -35,7 +35,7 @@ namespace WeiboSdk
                 return;
             }
             SdkErrCode? answer = PageViews.AuthenticationView.SignInAnswer;
-            PageViews.AuthenticationView.SignInAnswer = null;
+            PageViews.AuthenticationView.SignInAnswer = SdkErrCode.Success;
             Dispatcher.BeginInvoke(() =>
             {
                 if (answer == null)
