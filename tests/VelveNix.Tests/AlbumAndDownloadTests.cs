@@ -120,11 +120,7 @@ namespace VelveNix.Tests
             WaitForPage<DetailPage>();
             Assert.Contains("Toast: " + PromtMessage.SuccessDownloadMsg, Emulator.Shown);
 
-            Emulator.Back();
-            WaitForPage<IndexSecondPage>();
-            Emulator.Back();
-            Emulator.Tap(Named<UIElement>(WaitForPage<MainPage>(), "DownloadGrid"));
-            var offline = WaitForPage<OfflineDownloadPage>();
+            var offline = OpenDownloadsFromAlbum();
             var list = Named<ListBox>(offline, "lbDownloads");
             Assert.True(Until(() => list.Items.Count == 2 && !BackgroundTransferService.Requests.Any()));
             Assert.NotNull(Text(list, "青石巷 第1集"));
@@ -192,11 +188,7 @@ namespace VelveNix.Tests
             Assert.Equal(TransferStatus.WaitingForWiFi, Assert.Single(BackgroundTransferService.Requests).TransferStatus);
             Assert.False(Emulator.Ui(() => Button(detail, "已经离线").IsEnabled));
 
-            Emulator.Back();
-            WaitForPage<IndexSecondPage>();
-            Emulator.Back();
-            Emulator.Tap(Named<UIElement>(WaitForPage<MainPage>(), "DownloadGrid"));
-            var offline = WaitForPage<OfflineDownloadPage>();
+            var offline = OpenDownloadsFromAlbum();
             Emulator.Select(Named<Pivot>(offline, "PivotDownload"), 1);
             var list = Named<ListBox>(offline, "lbDownloads2");
             Assert.NotNull(Text(list, "等待wifi接入"));
@@ -208,15 +200,9 @@ namespace VelveNix.Tests
 
             // Downloaded again, it starts once the phone is on Wi-Fi and is filed.
             Emulator.Back();
-            Emulator.Tap((UIElement)Text(WaitForPage<MainPage>(), "电影").Parent);
-            Emulator.Tap((UIElement)Text(WaitForPage<IndexSecondPage>(), "远山的回声").Parent);
-            Emulator.Click(Button(WaitForPage<DetailPage>(), "离线"));
+            Emulator.Click(Button(OpenFromList(WaitForPage<MainPage>(), "电影", "远山的回声"), "离线"));
             Assert.True(Until(() => BackgroundTransferService.Requests.Any()));
-            Emulator.Back();
-            WaitForPage<IndexSecondPage>();
-            Emulator.Back();
-            Emulator.Tap(Named<UIElement>(WaitForPage<MainPage>(), "DownloadGrid"));
-            list = Named<ListBox>(WaitForPage<OfflineDownloadPage>(), "lbDownloads");
+            list = Named<ListBox>(OpenDownloadsFromAlbum(), "lbDownloads");
             Emulator.NetworkType = NetworkInterfaceType.Wireless80211;
             Assert.True(Until(() => list.Items.Count == 1 && !BackgroundTransferService.Requests.Any()));
             Assert.NotNull(Text(list, "远山的回声"));
@@ -251,10 +237,24 @@ namespace VelveNix.Tests
 
         static DetailPage OpenFromList(string category, string title)
         {
-            var home = StartAtHome();
+            return OpenFromList(StartAtHome(), category, title);
+        }
+
+        static DetailPage OpenFromList(MainPage home, string category, string title)
+        {
             Emulator.Tap((UIElement)Text(home, category).Parent);
             Emulator.Tap((UIElement)Text(WaitForPage<IndexSecondPage>(), title).Parent);
             return WaitForPage<DetailPage>();
+        }
+
+        /// <summary>From an album opened from a list, back to the home page and on to the downloads.</summary>
+        static OfflineDownloadPage OpenDownloadsFromAlbum()
+        {
+            Emulator.Back();
+            WaitForPage<IndexSecondPage>();
+            Emulator.Back();
+            Emulator.Tap(Named<UIElement>(WaitForPage<MainPage>(), "DownloadGrid"));
+            return WaitForPage<OfflineDownloadPage>();
         }
 
         static DetailPage OpenFromTile(string uri)
