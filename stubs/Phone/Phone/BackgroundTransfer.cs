@@ -158,6 +158,11 @@ namespace Microsoft.Phone.BackgroundTransfer
                 t.Status = TransferStatus.WaitingForWiFi;
                 return;
             }
+            Start(t);
+        }
+
+        static void Start(Transfer t)
+        {
             t.Status = TransferStatus.Transferring;
             ThreadPool.QueueUserWorkItem(_ => Download(t));
         }
@@ -184,9 +189,8 @@ namespace Microsoft.Phone.BackgroundTransfer
             {
                 foreach (var t in waiting.Where(t => !t.Cancelled))
                 {
-                    t.Status = TransferStatus.Transferring;
+                    Start(t);
                     t.Raise(true);
-                    ThreadPool.QueueUserWorkItem(_ => Download(t));
                 }
             });
         }
