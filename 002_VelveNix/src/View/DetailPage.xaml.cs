@@ -75,7 +75,8 @@ namespace VelveNix.View
             }
             catch
             {
-                this.NavigationService.Navigate(new Uri("/../MainPage.xaml", UriKind.RelativeOrAbsolute));
+                // The page has no NavigationService yet, so the frame navigates.
+                (Application.Current as App).RootFrame.Navigate(new Uri("/../MainPage.xaml", UriKind.RelativeOrAbsolute));
             }
         }
 
@@ -357,9 +358,11 @@ namespace VelveNix.View
 
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
         {
-            // A tile-launched page has no main page behind it, so Back opens the main page.
+            // A tile-launched page has no main page behind it, so Back opens the main page instead
+            // of closing the app.
             if (App.isFromShellTile)
             {
+                e.Cancel = true;
                 this.NavigationService.Navigate(new Uri("/../MainPage.xaml", UriKind.RelativeOrAbsolute));
             }
         }
@@ -707,8 +710,8 @@ namespace VelveNix.View
                 App.AlbumID = avm.CurrentAlbum.Id;
                 App.CategoryID = avm.CurrentAlbum.CategoryId;
 
-                App.Start_Time = (avm.CurrentAlbum.CurrentPlayEpisode.StartTime != 0 || avm.CurrentAlbum.CurrentPlayEpisode.StartTime != -1) ? avm.CurrentAlbum.CurrentPlayEpisode.StartTime : 0;
-                App.End_Time = (avm.CurrentAlbum.CurrentPlayEpisode.StartTime != 0 || avm.CurrentAlbum.CurrentPlayEpisode.StartTime != -1) ? avm.CurrentAlbum.CurrentPlayEpisode.EndTime : 0;
+                App.Start_Time = (avm.CurrentAlbum.CurrentPlayEpisode.StartTime != 0 && avm.CurrentAlbum.CurrentPlayEpisode.StartTime != -1) ? avm.CurrentAlbum.CurrentPlayEpisode.StartTime : 0;
+                App.End_Time = (avm.CurrentAlbum.CurrentPlayEpisode.EndTime != 0 && avm.CurrentAlbum.CurrentPlayEpisode.EndTime != -1) ? avm.CurrentAlbum.CurrentPlayEpisode.EndTime : 0;
                 avm.CurrentPosition = null;
                 App.CurrentAlbum = XmlDataPraser.GetAlbumXml(avm.CurrentAlbum);
 
@@ -1089,6 +1092,7 @@ namespace VelveNix.View
             }
             pinButton.IsEnabled = true;
 
+            pinButton.Click -= new EventHandler(pinButton_Click);
             pinButton.Click += new EventHandler(pinButton_Click);
             _IsPintoStart = false;
         }
@@ -1268,6 +1272,15 @@ namespace VelveNix.View
             }
             getVideoUrl.GetUrl(dm.EpisodeUrl, (url, cdnInfo, isOversea, exception) =>
             {
+                if (exception != null)
+                {
+                    // The lookup failed: the record written above is dropped, the button set
+                    // again from the records, and the user told.
+                    BackgroundFileHelper.DeleteBeforeDownload(dm.Id);
+                    CheckDownload(avm.CurrentAlbum);
+                    MessageBox.Show(PromtMessage.NetworkDataError);
+                    return;
+                }
                 Uri transferUri = new Uri(Uri.EscapeUriString(url), UriKind.RelativeOrAbsolute);
                 BackgroundTransferRequest transferRequest = new BackgroundTransferRequest(transferUri);
                 transferRequest.Method = "GET";
@@ -1299,7 +1312,10 @@ namespace VelveNix.View
                 catch (InvalidOperationException ex)
                 {
                     // Only InvalidOperationException from Add is reported; the success toast
-                    // appears only after a successful add.
+                    // appears only after a successful add. The record of the refused download is
+                    // dropped and the button set again from the records.
+                    BackgroundFileHelper.DeleteBeforeDownload(dm.Id);
+                    CheckDownload(avm.CurrentAlbum);
                     MessageBox.Show(ex.Message);
                 }
             });
@@ -1399,9 +1415,14 @@ namespace VelveNix.View
 
                             CloseLoading();
                         }
-                        else
+                        else if (this.NavigationService.CanGoBack)
                         {
                             this.NavigationService.GoBack();
+                        }
+                        else
+                        {
+                            // A hub launch has no page behind it: the main page opens instead.
+                            this.NavigationService.Navigate(new Uri("/../MainPage.xaml", UriKind.RelativeOrAbsolute));
                         }
                     });
             }
@@ -1429,14 +1450,21 @@ namespace VelveNix.View
             }
             else
             {
-                this.NavigationService.GoBack();
+                this.NavigationService.Navigate(new Uri("/../MainPage.xaml", UriKind.RelativeOrAbsolute));
             }
         }
         private void DataErrGrid_Refresh_Click(object sender, RoutedEventArgs e)
         {
             HideDataErrDialog();
-            // Refresh always retries the tile request with App.albumIdFromShellTile.
-            GotoPageFromShellTile();
+            // Refresh retries the request the page was launched with: the hub album or the tile album.
+            if (NavigationContext.QueryString.ContainsKey("FromNewHub"))
+            {
+                GotoPageFromNewHub();
+            }
+            else
+            {
+                GotoPageFromShellTile();
+            }
         }
 
         private void Loading()
@@ -1599,14 +1627,14 @@ namespace VelveNix.View
                             EmailComposeTask emailComposeTask = new EmailComposeTask();
                             emailComposeTask.Subject = "分享";
                             emailComposeTask.Body = string.Format(PromtMessage.FXEmail, avm.CurrentAlbum.Title, aWeb_url);//相关&url;
-                            emailComposeTask.Show();
+                            Deployment.Current.Dispatcher.BeginInvoke(() => emailComposeTask.Show());
                         }
                         else
                         {
                             EmailComposeTask emailComposeTask = new EmailComposeTask();
                             emailComposeTask.Subject = "分享";
                             emailComposeTask.Body = string.Format(PromtMessage.FXEmail, avm.CurrentAlbum.Title, "");//相关&url;
-                            emailComposeTask.Show();
+                            Deployment.Current.Dispatcher.BeginInvoke(() => emailComposeTask.Show());
                         }
                     }
                     else
@@ -1614,7 +1642,7 @@ namespace VelveNix.View
                         EmailComposeTask emailComposeTask = new EmailComposeTask();
                         emailComposeTask.Subject = "分享";
                         emailComposeTask.Body = string.Format(PromtMessage.FXEmail, avm.CurrentAlbum.Title, "");//相关&url;
-                        emailComposeTask.Show();
+                        Deployment.Current.Dispatcher.BeginInvoke(() => emailComposeTask.Show());
                     }
                 }
             }
@@ -1651,7 +1679,7 @@ namespace VelveNix.View
             }
             else
             {
-                MessageBox.Show("Other Err!");
+                Deployment.Current.Dispatcher.BeginInvoke(() => { MessageBox.Show("Other Err!"); });
             }
         }
         private void cancleEvent(object sender, EventArgs e)
