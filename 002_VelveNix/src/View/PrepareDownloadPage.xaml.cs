@@ -247,8 +247,8 @@ namespace VelveNix.View
 
         private void DownloadVideoOne(SmallEpisode episode)
         {
-            // The episode is recorded through DownloadAdd before its URL is resolved, so the
-            // record is made whether or not the transfer is later queued.
+            // The episode is recorded through DownloadAdd before its URL is resolved; the callback
+            // drops the record again when the lookup or the queuing fails.
             App.CurrentAlbum = XmlDataPraser.GetAlbumXml2(avm.CurrentAlbum, episode);
             BackgroundFileHelper.DownloadAdd(App.CurrentAlbum);
 
@@ -274,8 +274,20 @@ namespace VelveNix.View
             }
             getVideoUrl.GetUrl(episode.EpisodeUrl, (url, cdnInfo, isOversea, exception) =>
             {
-
-                // The exception argument is not checked, and the returned url is used as given.
+                if (exception != null)
+                {
+                    // The lookup failed: the record is dropped, the user told, and the other
+                    // chosen episodes are still queued.
+                    BackgroundFileHelper.DeleteBeforeDownload(episode.Id);
+                    MessageBox.Show(PromtMessage.NetworkDataError);
+                    DownloadCounts--;
+                    if (DownloadCounts != 0)
+                    {
+                        dm.RemoveAt(0);
+                        DownloadVideo2();
+                    }
+                    return;
+                }
                 Uri urlt = new Uri(Uri.EscapeUriString(url), UriKind.RelativeOrAbsolute);
                 BackgroundTransferRequest request = new BackgroundTransferRequest(urlt);
                 request.Method = "GET";
@@ -317,8 +329,18 @@ namespace VelveNix.View
                         DownloadVideo2();
                     }
                 }
-                catch (InvalidOperationException)
+                catch (InvalidOperationException ex)
                 {
+                    // Add refused the request: as for a failed lookup, the record is dropped, the
+                    // user told, and the other chosen episodes are still queued.
+                    BackgroundFileHelper.DeleteBeforeDownload(episode.Id);
+                    MessageBox.Show(ex.Message);
+                    DownloadCounts--;
+                    if (DownloadCounts != 0)
+                    {
+                        dm.RemoveAt(0);
+                        DownloadVideo2();
+                    }
                 }
                 catch (Exception)
                 {
