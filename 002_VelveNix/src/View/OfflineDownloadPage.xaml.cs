@@ -26,6 +26,8 @@ namespace VelveNix.View
         AlbumViewModel _avm;
         OfflineDownloadViewModel _offlineDownloadVM;
          bool isCanEdit;
+        // The request objects that carry this page's handlers; released when the page is left.
+        List<BackgroundTransferRequest> _handledRequests = new List<BackgroundTransferRequest>();
         private ApplicationBarIconButton button1 = new ApplicationBarIconButton();
         private ApplicationBarIconButton button2 = new ApplicationBarIconButton();
         public OfflineDownloadPage()
@@ -41,6 +43,14 @@ namespace VelveNix.View
         }
         protected override void OnNavigatedFrom(System.Windows.Navigation.NavigationEventArgs e)
         {
+            // OnNavigatedTo subscribes fresh request objects on every visit, so these are let go.
+            foreach (BackgroundTransferRequest request in _handledRequests)
+            {
+                request.TransferStatusChanged -= transfer_TransferStatusChanged;
+                request.TransferProgressChanged -= transfer_TransferProgressChanged;
+                request.Dispose();
+            }
+            _handledRequests.Clear();
         }
         protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
         {
@@ -184,7 +194,7 @@ namespace VelveNix.View
                 float bytesReceivedNew = (request.BytesReceived / 1024);
                 // 230 is the pixel width of the progress track in the XAML, so half received gives
                 // 115.
-                drm.ProgressWidth = ((int)((bytesReceivedNew / totalBytesNew) * 230f)).ToString();//显示进度条
+                drm.ProgressWidth = totalBytesNew == 0 ? "0" : ((int)((bytesReceivedNew / totalBytesNew) * 230f)).ToString();//显示进度条
                 // Matches on the enum name as text. Any status not listed shows as waiting.
                 switch (request.TransferStatus.ToString())
                 {
@@ -251,8 +261,8 @@ namespace VelveNix.View
             }
             else
             {
-                // Counts the service's requests, not the view-model list.
-                if (BackgroundTransferService.Requests.Count() == 0)
+                // Counts the list UpdateRequestList has just rebuilt from the service's requests.
+                if (_offlineDownloadVM.TransferRequests.Count() == 0)
                 {
                     ShowNoDownloads2();
                 }
@@ -283,6 +293,7 @@ namespace VelveNix.View
                 // transfers that finished or stalled while the page was not shown.
                 request.TransferStatusChanged += new EventHandler<BackgroundTransferEventArgs>(transfer_TransferStatusChanged);
                 request.TransferProgressChanged += new EventHandler<BackgroundTransferEventArgs>(transfer_TransferProgressChanged);
+                _handledRequests.Add(request);
                 ProcessTransfer(request);
             }
         }
@@ -303,7 +314,7 @@ namespace VelveNix.View
                         // '.' is the tv id, e.g. "shared/transfers/12345.mp4" gives "12345.mp4"
                         // and 12345.
                         string transferid = transfer.DownloadLocation.OriginalString.Split('/').Last();
-                        string transferFile = transfer.DownloadLocation.OriginalString.Split('/').Last();
+                        string transferFile = transfer.DownloadLocation.OriginalString;
 
                         using (IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication())
                         {
@@ -475,7 +486,7 @@ namespace VelveNix.View
             int index = lbDownloads.Items.IndexOf((lbi.Content as SmallAlbum));
             _offlineDownloadVM.DownloadedVideo[index].IsDownloadedVideoChecked = false;
 
-            if (button1.IsEnabled)
+            if (button1.IsEnabled && !_offlineDownloadVM.DownloadedVideo.Any(item => item.IsDownloadedVideoChecked))
             {
                 button1.IsEnabled = false;
             }
@@ -500,7 +511,7 @@ namespace VelveNix.View
             int index = lbDownloads2.Items.IndexOf((lbi.Content as DownloadRequestsModel));
             _offlineDownloadVM.TransferRequests[index].IsDownloadingVideoChecked = false;
 
-            if (button1.IsEnabled)
+            if (button1.IsEnabled && !_offlineDownloadVM.TransferRequests.Any(item => item.IsDownloadingVideoChecked))
             {
                 button1.IsEnabled = false;
             }
@@ -520,6 +531,7 @@ namespace VelveNix.View
         //切换开启编辑图标
         private void PivotDownload_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            isCanEdit = false;
             // button1 and button2 are reused across edit sessions. Detaching their handlers here
             // keeps a handler from being attached twice and firing twice later.
             if (ApplicationBar.Buttons.Count > 0)
