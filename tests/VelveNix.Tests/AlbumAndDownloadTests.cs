@@ -65,6 +65,11 @@ namespace VelveNix.Tests
             Assert.Equal("第5集\n已看完", Emulator.Ui(() => Named<TextBlock>(detail, "ShowPlayTime").Text));
             Assert.EndsWith("续播.png", PlayIcon(detail));
             Assert.False(Emulator.Ui(() => Button(detail, "固定到桌面").IsEnabled));
+
+            // Back opens the home page instead of closing the app.
+            Emulator.Back();
+            WaitForPage<MainPage>();
+            Assert.DoesNotContain(Emulator.Shown, s => s.StartsWith("Closed:"));
         }
 
         [Fact]
@@ -84,6 +89,16 @@ namespace VelveNix.Tests
         {
             Start("/View/DetailPage.xaml?FromDetail=DetailPage999999_2");
             WaitForPage<MainPage>();
+        }
+
+        [Fact]
+        public void Hub_item_of_an_album_the_server_does_not_have_opens_the_home_page_without_an_error()
+        {
+            Exception unhandled = null;
+            var app = PhoneHost.Phone.Start("/View/DetailPage.xaml?FromNewHub=NewHub999999_6");
+            Emulator.Ui(() => app.UnhandledException += (s, e) => unhandled = e.ExceptionObject);
+            WaitForPage<MainPage>();
+            Assert.Null(unhandled);
         }
 
         [Fact]
@@ -113,6 +128,10 @@ namespace VelveNix.Tests
         [Fact]
         public void Chosen_episodes_download_and_are_filed_listed_played_offline_and_deleted()
         {
+            // A copy of episode 1 is already filed: the new download of it is dropped, not left behind.
+            var store = IsolatedStorageFile.GetUserStoreForApplication();
+            store.CreateDirectory("velvenixs");
+            store.CreateFile("velvenixs/500401.mp4").Dispose();
             var detail = OpenFromList("电视剧", "青石巷");
             var choice = OpenChoice(detail);
             Assert.Equal(12, Emulator.Ui(() => Named<ListBox>(choice, "lbEpisodeList").Items.Count));
@@ -126,6 +145,7 @@ namespace VelveNix.Tests
             Assert.NotNull(Text(list, "青石巷 第1集"));
             Assert.NotNull(Text(list, "青石巷 第2集"));
             Assert.True(BackgroundFileHelper.IsLocalVideoExists("500401"));
+            Assert.False(store.FileExists("shared/transfers/500401.mp4"));
 
             Emulator.NetworkType = NetworkInterfaceType.None;
             Emulator.Tap(Emulator.Find<Image>(list, i => ((SmallAlbum)i.DataContext).First_Tv_ID == 500401));
@@ -180,6 +200,16 @@ namespace VelveNix.Tests
             Emulator.Back();
             detail = WaitForPage<DetailPage>();
 
+            // The stream address cannot be had: the user is told and may download again.
+            using (new TestProxy(line => null))
+            {
+                Emulator.Click(Button(detail, "离线"));
+                Assert.True(Until(() => Emulator.Shown.Contains("MessageBox: " + PromtMessage.NetworkDataError)));
+            }
+            Emulator.RunUntilIdle(Patience);
+            Assert.Same(detail, Emulator.Ui(() => Emulator.Frame.Content));
+            Assert.Null(BackgroundFileHelper.GetAlbumsFromAlbumid2(100001));
+
             // On cellular the download is confirmed (OK) and waits for Wi-Fi.
             Emulator.NetworkType = NetworkInterfaceType.MobileBroadbandGsm;
             Emulator.Click(Button(detail, "离线"));
@@ -203,9 +233,40 @@ namespace VelveNix.Tests
             Emulator.Click(Button(OpenFromList(WaitForPage<MainPage>(), "电影", "远山的回声"), "离线"));
             Assert.True(Until(() => BackgroundTransferService.Requests.Any()));
             list = Named<ListBox>(OpenDownloadsFromAlbum(), "lbDownloads");
+            Emulator.Deactivate();
+            Emulator.Activate(true);
             Emulator.NetworkType = NetworkInterfaceType.Wireless80211;
             Assert.True(Until(() => list.Items.Count == 1 && !BackgroundTransferService.Requests.Any()));
             Assert.NotNull(Text(list, "远山的回声"));
+            Emulator.RunUntilIdle(Patience);
+            Assert.Single(Emulator.Shown, "Toast: " + string.Format(PromtMessage.titleDownloadMsg, "远山的回声"));
+        }
+
+        [Fact]
+        public void A_chosen_episode_that_cannot_be_queued_is_reported_and_the_others_are_queued()
+        {
+            var detail = OpenFromTile(Tile);
+            // A transfer into episode 1's file is already queued, so the service refuses episode 1.
+            BackgroundTransferService.Add(new BackgroundTransferRequest(new Uri("http://media.sylevo.example/video/500401.mp4"))
+            {
+                DownloadLocation = new Uri("shared/transfers/500401.mp4", UriKind.Relative)
+            });
+            Choose(OpenChoice(detail), 1, 2);
+            WaitForPage<DetailPage>();
+            Assert.True(Until(() => BackgroundTransferService.Requests.Count() == 2));
+            Assert.Contains("MessageBox: A request with the same DownloadLocation URI has already been submitted", Emulator.Shown);
+            Assert.Contains(BackgroundTransferService.Requests, r => r.RequestUri.AbsolutePath == "/video/500402.mp4");
+            Assert.Equal("500402", Assert.Single(BackgroundFileHelper.GetAlbumsFromAlbumid2(100004)).Element("episodes").Element("episode").Element("tv_id").Value);
+
+            // The stream address cannot be had: the user is told and nothing is recorded.
+            using (new TestProxy(line => null))
+            {
+                Choose(OpenChoice(detail), 3);
+                Assert.True(Until(() => Emulator.Shown.Contains("MessageBox: " + PromtMessage.NetworkDataError)));
+            }
+            Emulator.RunUntilIdle(Patience);
+            Assert.Same(detail, Emulator.Ui(() => Emulator.Frame.Content));
+            Assert.Single(BackgroundFileHelper.GetAlbumsFromAlbumid2(100004));
         }
 
         [Fact]

@@ -3,7 +3,8 @@
 // DownloadLocation in isolated storage, and raises progress and status changes (Completed,
 // StatusCode) on the UI thread. As on the phone, Requests hands out new request objects each time,
 // a transfer stays listed until it is removed, and one waiting for Wi-Fi starts once the network
-// type the stand-in reports (Emulator.NetworkType) is Wi-Fi or Ethernet.
+// type the stand-in reports (Emulator.NetworkType) is Wi-Fi or Ethernet. Add refuses a second
+// request to the same DownloadLocation.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -146,6 +147,10 @@ namespace Microsoft.Phone.BackgroundTransfer
                 if (transfers.Contains(t))
                 {
                     throw new InvalidOperationException("The request has already been submitted");
+                }
+                if (transfers.Any(x => string.Equals(x.DownloadLocation.OriginalString.TrimStart('/'), t.DownloadLocation.OriginalString.TrimStart('/'), StringComparison.OrdinalIgnoreCase)))
+                {
+                    throw new InvalidOperationException("A request with the same DownloadLocation URI has already been submitted");
                 }
                 if (transfers.Count >= 5)
                 {

@@ -1,6 +1,8 @@
 // Stand-in for Microsoft.Phone.Tasks (the launchers): Show() writes what the phone would open
-// (the e-mail or SMS editor with its text, the Marketplace page) to the emulator's output.
+// (the e-mail or SMS editor with its text, the Marketplace page) to the emulator's output. As on
+// the phone, the e-mail editor is opened from the UI thread only.
 using System;
+using System.Windows;
 using PhoneStandIn;
 
 namespace Microsoft.Phone.Tasks
@@ -15,6 +17,10 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
+            if (!Deployment.Current.Dispatcher.CheckAccess())
+            {
+                throw new UnauthorizedAccessException("Invalid cross-thread access.");
+            }
             Emulator.Show("Email", "to " + To + ", subject " + Subject + ": " + Body);
         }
     }
