@@ -316,9 +316,10 @@ namespace VelveNix
                     // The handler and the hidden browser are both set up here, before Loaded
                     // fires. MainPage_Loaded can therefore rely on _wbFly whenever the user agent
                     // is still empty.
+                    this.Loaded -= new RoutedEventHandler(MainPage_Loaded);
                     this.Loaded += new RoutedEventHandler(MainPage_Loaded);
                     _startTime = DateTime.Now;
-                    if (string.IsNullOrEmpty(DeviceInfo.UserAgent))
+                    if (string.IsNullOrEmpty(DeviceInfo.UserAgent) && _wbFly == null)
                     {
                         GetUserAgent();
                     }
@@ -468,7 +469,9 @@ namespace VelveNix
                 ScheduleBackgroundTasks();
             }
             catch
-            { }
+            {
+                CloseLoading();
+            }
         }
 
         /// <summary>
@@ -739,7 +742,7 @@ namespace VelveNix
                         isDataDownloaded = false;
                     }
                     // When pages lie behind this one, the newest back entry is removed instead of
-                    // quitting. Media-hub launches remove an entry as well.
+                    // quitting. Media-hub launches leave none behind, so they quit as well.
                     if (this.NavigationService.BackStack.Count() > 0)
                     {
                         this.NavigationService.RemoveBackEntry();
@@ -748,11 +751,11 @@ namespace VelveNix
                     {
                         if (App._newHistoryItemLaunch)
                         {
-                            this.NavigationService.RemoveBackEntry();
+                            throw new QuitException();
                         }
                         else if (App._historyItemLaunch)
                         {
-                            this.NavigationService.RemoveBackEntry();
+                            throw new QuitException();
                         }
                         else
                         {
@@ -949,7 +952,7 @@ namespace VelveNix
             if (panIndexPage.SelectedIndex == 3)
             {
                 HomePage.IsHitTestVisible = false;
-                ChannelPage.IsHitTestVisible = true;
+                ChannelPage.IsHitTestVisible = false;
                 EasyRankingListPage.IsHitTestVisible = false;
                 MyDordatorPage.IsHitTestVisible = true;
             }
@@ -1010,7 +1013,9 @@ namespace VelveNix
         {
             string currentVersion = App.Version;
             string latestVersion = App.LatestVersion;
-            var strn = string.Compare(currentVersion, latestVersion);
+            // Compared part by part as numbers, so 1.10 is later than 1.9.
+            Version current, latest;
+            var strn = Version.TryParse(currentVersion, out current) && Version.TryParse(latestVersion, out latest) ? current.CompareTo(latest) : string.Compare(currentVersion, latestVersion);
             if (strn == -1)
             {
                 var result = MessageBox.Show(PromtMessage.MsgLatestVersion, PromtMessage.MsgLatestVersionHint, MessageBoxButton.OKCancel);
@@ -1101,6 +1106,7 @@ namespace VelveNix
                 if (App.imgStr != null)
                 {
                     App.imgStr.Close();
+                    App.imgStr = null;
                 }
             }
         }
@@ -1547,7 +1553,15 @@ namespace VelveNix
             HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
 
             //读取数据并人将其发送到服务器
-            System.IO.Stream postStream = request.EndGetRequestStream(asynchronousResult);
+            System.IO.Stream postStream;
+            try
+            {
+                postStream = request.EndGetRequestStream(asynchronousResult);
+            }
+            catch (WebException)
+            {
+                return;
+            }
 
 
 

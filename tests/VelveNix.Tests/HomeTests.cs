@@ -33,6 +33,27 @@ namespace VelveNix.Tests
             Assert.Contains("MessageBox: " + PromtMessage.MsgCurrentVersion + "2.1", Emulator.Shown);
             Assert.Contains("Marketplace: review of this app", Emulator.Shown);
             Assert.Null(Emulator.Terminated);
+
+            // Leaving home writes the hub items whose images are cached: here only the focus one.
+            var store = IsolatedStorageFile.GetUserStoreForApplication();
+            var focus = vm.Focus.SmallAlbumCollection[0];
+            store.CreateDirectory("ImageCache");
+            store.CreateFile("ImageCache/" + Delay.LowProfileImageLoader.GetParsePath(focus.FocusImgUrl)).Close();
+            Emulator.Tap(Named<System.Windows.Controls.Grid>(home, "RecordsGrid"));
+            WaitForPage<PlayRecordsPage>();
+            Assert.Single(Emulator.Shown, l => l.StartsWith("MediaHub: new item " + focus.Title));
+        }
+
+        [Fact]
+        public void Confirming_exit_at_home_after_a_hub_launch_closes_the_app()
+        {
+            Start("/MainPage.xaml?newVideo=100004_2");
+            WaitForPage<DetailPage>();
+            Emulator.Back();
+            WaitForPage<MainPage>();
+            Emulator.Back();
+            Assert.Contains(Emulator.Shown, l => l.Contains(PromtMessage.ExitAppMsg));
+            Assert.Contains("Closed: the app was closed", Emulator.Shown);
         }
 
         [Fact]

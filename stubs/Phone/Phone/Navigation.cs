@@ -263,11 +263,12 @@ namespace Microsoft.Phone.Controls
             });
         }
 
+        /// <summary>As on the phone, an empty back stack throws.</summary>
         public JournalEntry RemoveBackEntry()
         {
             if (backStack.Count == 0)
             {
-                return null;
+                throw new InvalidOperationException("There are no entries to remove from the back stack.");
             }
             var entry = backStack[backStack.Count - 1];
             backStack.RemoveAt(backStack.Count - 1);
