@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -108,6 +109,14 @@ namespace VelveNix.Tests
             Emulator.Back();
             detail = WaitForPage<DetailPage>();
             Assert.Equal("第1集\n观看至2分钟", Named<TextBlock>(detail, "ShowPlayTime").Text);
+            // The player left runs nothing each frame and answers no shake.
+            var frames = (Delegate)typeof(CompositionTarget).GetField("rendering", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.DoesNotContain(frames == null ? new Delegate[0] : frames.GetInvocationList(), d => d.Target is Player);
+            Emulator.Shake(0, 0, -1);
+            Emulator.Shake(1.5f, 1, 0);
+            Emulator.Shake(-1.5f, -1, 1);
+            Emulator.RunUntilIdle(Patience);
+            Assert.Equal("500401", Emulator.Ui(() => VelveNix.App.TV_ID));
             Assert.Equal("[手机]观看至2分钟", Record(500401).Element("episodes").Element("episode").Element("desc").Value);
 
             media = Play(detail);
@@ -254,6 +263,15 @@ namespace VelveNix.Tests
             records = OpenRecords(home);
             Assert.Contains(PromtMessage.NoHistory, Emulator.Screen().Select(l => l.Trim()));
             Assert.False(Emulator.Ui(() => records.ApplicationBar.IsVisible));
+        }
+
+        [Fact]
+        public void A_history_emptied_record_by_record_shows_no_records_at_home()
+        {
+            Watched(100004, 2, "青石巷", 3, 600);
+            LocalFileHelper.HistoryDelete(500403);
+            StartAtHome();
+            Assert.Equal(PromtMessage.NoHistory, Resource<MainPageViewModel>("MainPageViewModelDataSource").TitleInHistory);
         }
 
         [Fact]

@@ -94,6 +94,16 @@ namespace VelveNix.View
         /// </summary>
         private bool isMouseAtGrid;
         private string LogData;
+        /// <summary>
+        /// The per-frame handler. It is attached in OnNavigatedTo and detached in OnNavigatedFrom,
+        /// so a page that has been left no longer runs each frame.
+        /// </summary>
+        private EventHandler RenderingHandler;
+        /// <summary>
+        /// The downloaded video PlayLocalVedio opened; closed when another is opened or the page is
+        /// left.
+        /// </summary>
+        private IsolatedStorageFileStream videoStream;
 
         #region 第一章，声明.
 
@@ -141,7 +151,7 @@ namespace VelveNix.View
             _updatingMediaTimeline = false;
             focusProgressBar.IsOnProgress = true;
 
-            CompositionTarget.Rendering += delegate
+            RenderingHandler = delegate
             {
                 // The flag is raised so that ProgressSlider_ValueChanged ignores the value written
                 // below. Without it, every frame would seek the player to its own position,
@@ -705,6 +715,16 @@ namespace VelveNix.View
             protected override void OnNavigatedFrom(NavigationEventArgs e)
             {
                 this.IsDelay = false;
+                // Restarted by OnNavigatedTo when the page is shown again.
+                CompositionTarget.Rendering -= RenderingHandler;
+                if (this.accelerometer != null)
+                {
+                    this.Stop();
+                }
+                if (videoStream != null)
+                {
+                    videoStream.Close();
+                }
                 // PlayTime may already hold the position captured by OnBackKeyPress or by the
                 // network-loss handler. It is filled from the player only when still zero.
                 if (PlayTime.TotalSeconds == 0)
@@ -861,6 +881,8 @@ namespace VelveNix.View
                 StartTime = DateTime.Now;
                 // Makes UpdateUI treat the next accelerometer reading as a baseline.
                 IsFirst = true;
+                CompositionTarget.Rendering += RenderingHandler;
+                this.Start();
 
                 this.MyCheckNetwork.Interval = TimeSpan.FromMilliseconds(350);
                 this.MyCheckNetwork.Tick += new EventHandler(MyTime_CheckNetwork);
@@ -1402,7 +1424,14 @@ namespace VelveNix.View
         private void ReadCallback(IAsyncResult asynchronousResult)
         {
             HttpWebRequest httpRequest = (HttpWebRequest)asynchronousResult.AsyncState;
-            Stream postStream = httpRequest.EndGetRequestStream(asynchronousResult);
+            Stream postStream = null;
+            try
+            {
+                postStream = httpRequest.EndGetRequestStream(asynchronousResult);
+            }
+            catch (WebException)
+            {
+            }
 
             App.VvData.PlayLog_Buffer_Cnt = Buffertimes.ToString();
             // Load times above 20000 ms are reported as 0. This matches the 20 s limit after which
@@ -1461,6 +1490,13 @@ namespace VelveNix.View
 
             if (LogData != null)
             {
+                // Without a request stream the body is queued as ResponseCallbackS queues a failed
+                // post.
+                if (postStream == null)
+                {
+                    VvLogFileHelper.FailedLogAdd(LogData.Substring(3));
+                    return;
+                }
                 byte[] byteArray = Encoding.UTF8.GetBytes(LogData);
                 postStream.Write(byteArray, 0, byteArray.Length);
                 postStream.Close();
@@ -1683,7 +1719,11 @@ namespace VelveNix.View
             IsolatedStorageFile iso = IsolatedStorageFile.GetUserStoreForApplication();
             // Downloaded episodes are stored as velvenixs/{TV_ID}.mp4 in isolated storage.
             string FileName = System.String.Format("velvenixs/{0}.mp4", App.TV_ID);
-            IsolatedStorageFileStream videoStream = iso.OpenFile(FileName, FileMode.Open, FileAccess.ReadWrite);
+            if (videoStream != null)
+            {
+                videoStream.Close();
+            }
+            videoStream = iso.OpenFile(FileName, FileMode.Open, FileAccess.ReadWrite);
             //setting autoplay true
             DordaTorPlayer.AutoPlay = true;
 

@@ -735,13 +735,14 @@ namespace VelveNix.ViewModel
         }
 
         /// <summary>
-        /// Builds the last-watched line from the history document. A missing document and an empty
-        /// name both fall back to the same placeholder text.
+        /// Builds the last-watched line from the history document. A missing or empty document and an
+        /// empty name all fall back to the same placeholder text.
         /// </summary>
         public void OnGetFirstRecords()
         {
             XElement elem = LocalFileHelper.GetHistoryDoc();
-            if (elem != null)
+            // A document whose albums have all been deleted counts as missing.
+            if (elem != null && elem.Element("album") != null)
             {
                 // Only the first album element is read, taking tv_name from its first episode.
                 String name = elem.Elements("album").First().Element("episodes").Element("episode").Element("tv_name").Value;
