@@ -813,8 +813,10 @@ namespace VelveNix.View
 
                                 string test = MakeVvPostData(App.VvData);
                                 // Substring(3) drops the "vv=" prefix before queueing, matching
-                                // what ResponseCallbackS stores after a failed post.
-                                VvLogFileHelper.FailedLogAdd(test.Substring(3));
+                                // what ResponseCallbackS stores after a failed post. The newest entry
+                                // carries the older queued ones, as a failed post's does.
+                                string queued = VvLogFileHelper.GetFailedLog();
+                                VvLogFileHelper.FailedLogAdd(queued != null ? test.Substring(3) + "\n" + queued : test.Substring(3));
                             }
                         
                     }
