@@ -24,6 +24,8 @@ namespace LiveTilesTaskAgent
         private List<DetailUrlList> detailUrlList;
         //首页针对轮子磁贴地址集合
         private List<ChannelUrlList> channelUrlList;
+        //尚未返回的请求数（另加一个，直到请求都已发出）
+        private int pending;
 
         /// <remarks>
         /// ScheduledAgent constructor, initializes the UnhandledException handler
@@ -122,9 +124,23 @@ namespace LiveTilesTaskAgent
             }
 
             // Both calls only start requests and return at once. Tiles are updated later, on the
-            // response callbacks.
+            // response callbacks, and the last request to end (or this method, when none was made)
+            // signals completion.
+            pending = 1;
             SetIface3Url();
             SetIface10Url();
+            RequestEnded();
+        }
+
+        /// <summary>
+        /// 请求结束，全部结束后通知完成
+        /// </summary>
+        private void RequestEnded()
+        {
+            if (System.Threading.Interlocked.Decrement(ref pending) == 0)
+            {
+                NotifyComplete();
+            }
         }
 
         /// <summary>
@@ -147,11 +163,6 @@ namespace LiveTilesTaskAgent
                     activeTile.Update(newTile);
                 }
             }
-
-            // NotifyComplete runs after every matched response, not after the last one. Once it is
-            // called the system may end the agent, so responses still pending may never update
-            // their tiles.
-            NotifyComplete();
         }
 
         /// <summary>
@@ -172,8 +183,6 @@ namespace LiveTilesTaskAgent
                     activeTile.Update(newTile);
                 }
             }
-
-            NotifyComplete();
         }
 
         /// <summary>
@@ -181,7 +190,7 @@ namespace LiveTilesTaskAgent
         /// </summary>
         private void SetIface3Url()
         {
-            // With no network no requests are made and NotifyComplete is never called from here.
+            // With no network no requests are made.
             bool IsNetworkAvailable = NetworkInterface.GetIsNetworkAvailable();
 
             if (IsNetworkAvailable)
@@ -195,6 +204,7 @@ namespace LiveTilesTaskAgent
                         HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                         RequestState state = new RequestState();
                         state.AsyncRequest = request;
+                        System.Threading.Interlocked.Increment(ref pending);
                         // The callbacks run on a thread-pool thread, so several may touch the
                         // lists at once.
                         request.BeginGetResponse(new AsyncCallback(GetIface3Data), state);
@@ -215,6 +225,7 @@ namespace LiveTilesTaskAgent
                         HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                         RequestState state = new RequestState();
                         state.AsyncRequest = request;
+                        System.Threading.Interlocked.Increment(ref pending);
                         request.BeginGetResponse(new AsyncCallback(GetIface10Data), state);
                     });
             }
@@ -259,6 +270,10 @@ namespace LiveTilesTaskAgent
             }
             catch
             {
+            }
+            finally
+            {
+                RequestEnded();
             }
         }
 
@@ -305,6 +320,10 @@ namespace LiveTilesTaskAgent
             }
             catch
             {
+            }
+            finally
+            {
+                RequestEnded();
             }
         }
         
