@@ -505,9 +505,8 @@ namespace VelveNix.Library.Helper
                 file = store.OpenFile(filePath, FileMode.Open, FileAccess.ReadWrite);
                 XElement rootElement = XElement.Load(file);
                 file.Close();
-                // Looks at every stored episode, but the removal below checks only the first
-                // episode of each album.
-                var query = from item in rootElement.Elements("album").Elements("episodes").Elements("episode")
+                // Looks at the first episode of each album, as the removal below does.
+                var query = from item in rootElement.Elements("album").Select(s => s.Element("episodes").Element("episode"))
                             where item.Element("tv_id").Value == albumNode.Element("episodes").Element("episode").Element("tv_id").Value
                             select item;
                 if (query.Count() == 0)
