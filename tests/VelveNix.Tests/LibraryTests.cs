@@ -78,6 +78,13 @@ namespace VelveNix.Tests
             Assert.Equal("25", doc.Elements("album").First().Element("album_id").Value);
             Assert.False(LocalFileHelper.IsAlbumExists2(5));
             Assert.True(LocalFileHelper.IsAlbumExists2(6));
+
+            // A series record whose tv_id is another record's second episode is a new record.
+            var twoEpisodes = Album("30", "5", "801");
+            twoEpisodes.Element("episodes").Add(new XElement("episode", new XElement("tv_id", "802"), new XElement("order", "2")));
+            LocalFileHelper.HistoryAdd(twoEpisodes);
+            LocalFileHelper.HistoryAdd(Album("31", "5", "802", "2"));
+            Assert.Equal(20, LocalFileHelper.GetHistoryDoc().Elements().Count());
         }
 
         [Fact]
@@ -140,7 +147,8 @@ namespace VelveNix.Tests
             Assert.True(BackgroundFileHelper.IsAlbumExistsInDownloadFile(100));
             Assert.Equal(1, BackgroundFileHelper.TotalAlbumInDownloadFile());
             Assert.NotNull(BackgroundFileHelper.GetNextAlbum("100", 4));
-            Assert.True(BackgroundFileHelper.IsNextVideoExists("3"));
+            Assert.True(BackgroundFileHelper.IsNextVideoExists("100", "3"));
+            Assert.False(BackgroundFileHelper.IsNextVideoExists("200", "3"));
 
             BackgroundFileHelper.DeleteAfterDownload(501);
             Assert.False(BackgroundFileHelper.IsTvIdExistsInDownloadFile(501));

@@ -496,7 +496,7 @@ namespace VelveNix.View
 
                     if (neworder < (((XElement)App.CurrentAlbum).Element("episode_count").Value).ToInt32())
                     {
-                        if (BackgroundFileHelper.IsNextVideoExists((((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("order").Value)))
+                        if (BackgroundFileHelper.IsNextVideoExists(((XElement)App.CurrentAlbum).Element("album_id").Value, (((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("order").Value)))
                         {
                             // Downloaded episodes are looked up by album id and the next order
                             // number, current + 1.
@@ -1771,7 +1771,7 @@ namespace VelveNix.View
                                             focusProgressBar.IsOnProgress = true;
 
                                             //从下载视频中读取数据。
-                                            if (BackgroundFileHelper.IsNextVideoExists((((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("order").Value)))
+                                            if (BackgroundFileHelper.IsNextVideoExists(((XElement)App.CurrentAlbum).Element("album_id").Value, (((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("order").Value)))
                                             {
                                                 XElement xelement = BackgroundFileHelper.GetNextAlbum(((XElement)App.CurrentAlbum).Element("album_id").Value, ((((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("order").Value).ToInt32() + 1));
 

@@ -643,12 +643,12 @@ namespace VelveNix.Library.Helper
         /// <summary>
         /// 查询下一个要播放的视频是否存在
         /// </summary>
+        /// <param name="AlbumID"></param>
         /// <param name="TvOrder"></param>
         /// <returns></returns>
-        public static bool IsNextVideoExists(string TvOrder)
+        public static bool IsNextVideoExists(string AlbumID, string TvOrder)
         {
-            // Looks for the episode after TvOrder, e.g. "4" looks for order "5"; the search covers
-            // all albums, not just the current one.
+            // Looks for the album's episode after TvOrder, e.g. "4" looks for order "5".
             TvOrder = (Utility.ToInt32(TvOrder) + 1).ToString();
             IsolatedStorageFile userStore = IsolatedStorageFile.GetUserStoreForApplication();
             if (userStore.FileExists(_downloadFileName))
@@ -658,7 +658,8 @@ namespace VelveNix.Library.Helper
                 stream.Close();
                 var res = from s in root.Elements("album")
                           where
-                          (s.Element("episodes").Element("episode").Element("order").Value == TvOrder)
+                          (s.Element("album_id").Value == AlbumID &&
+                          s.Element("episodes").Element("episode").Element("order").Value == TvOrder)
                           select s;
                 if (res.Count() > 0)
                 {
