@@ -124,6 +124,17 @@ namespace VelveNix.Tests
         }
     }
 
+    public class SaveDataTests : PhoneTest
+    {
+        [Fact]
+        public void Saved_document_replaces_the_one_saved_before()
+        {
+            VelveNix.DataService.SaveData.SaveIface5Data(new XDocument(new XElement("old")));
+            VelveNix.DataService.SaveData.SaveIface5Data(new XDocument(new XElement("new")));
+            Assert.Equal("new", VelveNix.DataService.SaveData.LoadIface5Data().Root.Name.LocalName);
+        }
+    }
+
     public class BackgroundFileHelperTests : PhoneTest
     {
         public BackgroundFileHelperTests()

@@ -27,12 +27,9 @@ namespace VelveNix.DataService
                 }
 
                 //save the Data
-                if (!store.FileExists(DataFileName))
+                using (IsolatedStorageFileStream fs = store.CreateFile(DataFileName))
                 {
-                    IsolatedStorageFileStream fs = null;
-                    fs = store.CreateFile(DataFileName);
                     doc.Save(fs);
-                    fs.Close();
                 }
             }
         }
@@ -45,10 +42,10 @@ namespace VelveNix.DataService
                 // Returns null when nothing has been saved.
                 if (store.FileExists(DataFileName))
                 {
-                    IsolatedStorageFileStream fs = null;
-                    fs = store.OpenFile(DataFileName, FileMode.Open, FileAccess.ReadWrite);
-                    doc = XDocument.Load(fs);
-                    fs.Close();
+                    using (IsolatedStorageFileStream fs = store.OpenFile(DataFileName, FileMode.Open, FileAccess.ReadWrite))
+                    {
+                        doc = XDocument.Load(fs);
+                    }
                 }
                 else
                 {
