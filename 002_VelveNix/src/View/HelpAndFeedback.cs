@@ -153,14 +153,14 @@ namespace VelveNix.View
         /// <summary>
         /// 提交反馈信息
         /// </summary>
-        private void submit_message()
+        private bool submit_message()
         {
             FeedBackModel feed = this.feedBackVM.FeedBackInfo;
-            // Returns without submitting, but the caller still calls GoBack afterwards.
+            // Returns false without submitting, so the caller stays on the page.
             if (!App.CkeckNetWorkIsAvailable())
             {
                 MessageBox.Show(PromtMessage.NetworkIsNotVilable);
-                return;
+                return false;
             }
             //获取反馈类型
             feed.FeedType = this.feedBackVM.FeedTypes.Where(item => item.IsChecked).Single().Id;
@@ -175,6 +175,7 @@ namespace VelveNix.View
             {
                 this.feedBackVM.OnSubmitFeedBackMessage(feed);
             });
+            return true;
         }
 
         /// <summary>
@@ -205,8 +206,8 @@ namespace VelveNix.View
                             // characters are not checked.
                             if (this.txtCellPhone.Text.Length == 11 && this.txtCellPhone.Text.ElementAt(0) == '1')
                             {
-                                this.submit_message();
-                                this.NavigationService.GoBack();
+                                if (this.submit_message())
+                                    this.NavigationService.GoBack();
                             }
                             else
                             {
@@ -215,8 +216,8 @@ namespace VelveNix.View
                         }
                         else
                         {
-                            this.submit_message();
-                            this.NavigationService.GoBack();
+                            if (this.submit_message())
+                                this.NavigationService.GoBack();
                         }
                     }
                     else
@@ -237,8 +238,8 @@ namespace VelveNix.View
                 {
                     if (this.txtCellPhone.Text.Length == 11 && this.txtCellPhone.Text.ElementAt(0) == '1')
                     {
-                        this.submit_message();
-                        this.NavigationService.GoBack();
+                        if (this.submit_message())
+                            this.NavigationService.GoBack();
                     }
                     else
                     {
@@ -248,8 +249,8 @@ namespace VelveNix.View
                 }
                 else
                 {
-                    this.submit_message();
-                    this.NavigationService.GoBack();
+                    if (this.submit_message())
+                        this.NavigationService.GoBack();
                 }
             }
         }
