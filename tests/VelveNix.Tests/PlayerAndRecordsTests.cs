@@ -295,6 +295,20 @@ namespace VelveNix.Tests
         }
 
         [Fact]
+        public void Help_questions_that_fail_to_load_leave_the_page_shown()
+        {
+            var home = StartAtHome();
+            Assert.True(Until(() => VelveNix.App.DORDATORMoreInfo != null));
+            VelveNix.App.DORDATORMoreInfo = null;
+            using (var proxy = new TestProxy(line => null))
+            {
+                Emulator.Ui(() => new DORDATORMoreViewModel().OnGetDORDATORMoreInfo(null));
+                Assert.True(proxy.Requests.TryTake(out string request, Patience));
+                Assert.False(Emulator.WaitFor(() => Emulator.Frame.Content != home, TimeSpan.FromSeconds(2)));
+            }
+        }
+
+        [Fact]
         public void The_network_setting_is_saved_and_never_remind_plays_on_mobile_data_without_asking()
         {
             var home = StartAtHome();

@@ -99,6 +99,11 @@ namespace VelveNix.ViewModel
 
                 CommonDataService.GetXmlData(requestUrl, (xDoc, exception) =>
                 {
+                    // A failed request leaves nothing stored, so the next call asks again.
+                    if (exception != null)
+                    {
+                        return;
+                    }
                     // Stored before parsing, so the next call takes the saved branch below.
                     App.DORDATORMoreInfo = xDoc;
                     XElement result = XmlDataPraser.GetResultNode(xDoc);
@@ -138,12 +143,12 @@ namespace VelveNix.ViewModel
                     if (!string.IsNullOrEmpty(feedBack.Email))
                     {
                         param2.Append("&email=");
-                        param2.Append(feedBack.Email);
+                        param2.Append(Utility.ToUTF8(feedBack.Email));
                     }
                     if (!string.IsNullOrEmpty(feedBack.CellPhone))
                     {
                         param2.Append("&phone=");
-                        param2.Append(feedBack.CellPhone);
+                        param2.Append(Utility.ToUTF8(feedBack.CellPhone));
                     }
 
                      string url = UrlHelper.MakeRequestUrl("iface16", param2.ToString(), App.CurrentContext.Did);
