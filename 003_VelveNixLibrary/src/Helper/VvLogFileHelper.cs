@@ -70,9 +70,11 @@ namespace VelveNix.Library.Helper
 
             if (isoStore.FileExists(_failedVvLogName))
             {
-                IsolatedStorageFileStream isoStream = isoStore.OpenFile(_failedVvLogName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
-                var xElement = XElement.Load(isoStream);
-                isoStream.Close();
+                XElement xElement;
+                using (IsolatedStorageFileStream isoStream = isoStore.OpenFile(_failedVvLogName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite))
+                {
+                    xElement = XElement.Load(isoStream);
+                }
                 var lst = from s in xElement.Elements("vv") select s;
                 if (lst.Count() > 0)
                 {
@@ -99,9 +101,11 @@ namespace VelveNix.Library.Helper
 
             if (isoStore.FileExists(_failedVvLogName))
             {
-                IsolatedStorageFileStream isoStream = isoStore.OpenFile(_failedVvLogName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
-                var xElement = XElement.Load(isoStream);
-                isoStream.Close();
+                XElement xElement;
+                using (IsolatedStorageFileStream isoStream = isoStore.OpenFile(_failedVvLogName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite))
+                {
+                    xElement = XElement.Load(isoStream);
+                }
                 var lst = from s in xElement.Elements("vv1") select s;
                 if (lst.Count() > 0)
                 {
@@ -137,10 +141,11 @@ namespace VelveNix.Library.Helper
             {
                 IsolatedStorageFileStream isoStream = null;
 
-                isoStream = isoStore.OpenFile(filePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
-
-                XElement xe = XElement.Load(isoStream);
-                isoStream.Close();
+                XElement xe;
+                using (isoStream = isoStore.OpenFile(filePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite))
+                {
+                    xe = XElement.Load(isoStream);
+                }
                 // Inserted at the front, so the entries are ordered newest first.
                 xe.AddFirst(new XElement("vv", vvlog));
 
@@ -169,10 +174,11 @@ namespace VelveNix.Library.Helper
             {
                 IsolatedStorageFileStream isoStream = null;
 
-                isoStream = isoStore.OpenFile(filePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
-
-                XElement xe = XElement.Load(isoStream);
-                isoStream.Close();
+                XElement xe;
+                using (isoStream = isoStore.OpenFile(filePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite))
+                {
+                    xe = XElement.Load(isoStream);
+                }
                 xe.AddFirst(new XElement("vv1", vvlog));
 
                 isoStream = new IsolatedStorageFileStream(filePath, System.IO.FileMode.Create, isoStore);
@@ -214,9 +220,12 @@ namespace VelveNix.Library.Helper
 
             if (isoStore.FileExists(filePath))
             {
-                IsolatedStorageFileStream isoStream = isoStore.OpenFile(_failedVvLogName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
-                var xElement = XElement.Load(isoStream);
-                isoStream.Close();
+                IsolatedStorageFileStream isoStream = null;
+                XElement xElement;
+                using (isoStream = isoStore.OpenFile(_failedVvLogName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite))
+                {
+                    xElement = XElement.Load(isoStream);
+                }
                 var lst = from s in xElement.Elements("vv1") select s;
                 if (lst.Count() > 0)
                 {
