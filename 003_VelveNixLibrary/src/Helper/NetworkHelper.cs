@@ -99,12 +99,12 @@ namespace VelveNix.Library.Helper
                                 case NetworkInterfaceType.MobileBroadbandCdma: nettype = CDMA; break;
                                 default: nettype = NONET; break;
                             }
-                             networkChecked(nettype,EventArgs.Empty);
                         }
                         catch
                         {
-                            networkChecked(NONET, EventArgs.Empty);
+                            nettype = NONET;
                         }
+                        networkChecked(nettype,EventArgs.Empty);
                     });
                 }
                 else

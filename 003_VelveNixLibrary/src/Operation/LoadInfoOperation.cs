@@ -36,8 +36,8 @@ namespace VelveNix.Library.Operation
         }
 
         /// <summary>
-        /// complete is invoked once, on success and on failure. Any failure while reading the
-        /// stream is replaced by a bare Exception with no details.
+        /// complete is invoked once, on success and on failure, with the failure while reading the
+        /// stream as LoadException.
         /// </summary>
         private void client_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
@@ -53,9 +53,9 @@ namespace VelveNix.Library.Operation
                     _loadEntity.InitInfo = Utility.StreamToString(e.Result);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                _loadException = new Exception();
+                _loadException = ex;
             }
             _loadComplete.Invoke(this);
         }

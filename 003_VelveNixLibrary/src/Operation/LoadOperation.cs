@@ -30,18 +30,19 @@ namespace VelveNix.Library.Operation
                 if (e.Error != null) _loadException = e.Error;
                 else
                 {
-                    var xmlReader = System.Xml.XmlReader.Create(e.Result);
-                    XDoc = XDocument.Load(xmlReader);
+                    using (Stream stream = e.Result)
+                    using (var xmlReader = System.Xml.XmlReader.Create(stream))
+                    {
+                        XDoc = XDocument.Load(xmlReader);
+                    }
                 }
-                // The callback runs inside the try block. If it throws, the catch calls it a
-                // second time with that exception.
-                _loadComplete(this);
             }
             catch (Exception ex)
             {
                 _loadException = ex;
-                _loadComplete(this);
             }
+            // The callback runs once, after the try block, so an exception it throws is not caught here.
+            _loadComplete(this);
         }
         public void Load(Uri XmlUri, Action<LoadOperation> complete)
         {
