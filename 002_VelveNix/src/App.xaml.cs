@@ -245,7 +245,7 @@ namespace VelveNix
                 }
                 if (AppXmlData != null)
                 {
-                    AppXmlData.Remove();
+                    AppXmlData.RemoveNodes();
                     AppXmlData = null;
                 }
             }

@@ -259,7 +259,7 @@ namespace VelveNix.Model
                     case "WaitingForExternalPowerDueToBatterySaverMode":
                         this._downloadStatus = "等待外部电源接入以关闭节电模式";
                         break;
-                    case "WaitingForNoneVoiceBlockingNetwork":
+                    case "WaitingForNonVoiceBlockingNetwork":
                         this._downloadStatus = "等待网络无声提示";
                         break;
                     case "WaitingForWiFi":
