@@ -199,7 +199,7 @@ namespace VelveNix.View {
                 if (textBlock != null)
                 {
                     string searchText = textBlock.Text;
-                    this.NavigationService.Navigate(new Uri("/View/SearchResult.xaml?searchkey=" + searchText, UriKind.Relative));
+                    this.NavigationService.Navigate(new Uri("/View/SearchResult.xaml?searchkey=" + VelveNix.Library.Helper.Utility.ToUTF8(searchText), UriKind.Relative));
                 }
             }
             catch
@@ -220,7 +220,7 @@ namespace VelveNix.View {
                         // The item's DataContext is the bound hot-key string; a null DataContext
                         // throws and is swallowed by the catch.
                         string searchText = textBlock.DataContext.ToString();
-                        this.NavigationService.Navigate(new Uri("/View/SearchResult.xaml?searchkey=" + searchText, UriKind.Relative));
+                        this.NavigationService.Navigate(new Uri("/View/SearchResult.xaml?searchkey=" + VelveNix.Library.Helper.Utility.ToUTF8(searchText), UriKind.Relative));
                     }
                 }
                 else

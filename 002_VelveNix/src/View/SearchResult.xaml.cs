@@ -73,7 +73,7 @@ namespace VelveNix.View
                             }
                             _searchVM.SearchModel.SearchKey = _searchKey;
 
-                            if (txtSearchKey.Text != null || txtSearchKey.Text != "")
+                            if (!string.IsNullOrEmpty(txtSearchKey.Text))
                             {
                                 txtSearchKey.WatermarkText = "";
                             }
@@ -129,10 +129,14 @@ namespace VelveNix.View
         //记录查询关键词
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
-            // This runs without a try, so SearchModel must already be set when leaving the page.
+            // This runs without a try; the keyword is kept only when a SearchModel exists (a first
+            // visit with no network never creates one).
             App.SaveState();
-            phoneAppServeice.State["searchkey"] = _searchVM.SearchModel.SearchKey;
-            settings["searchkey"] = phoneAppServeice.State["searchkey"];
+            if (_searchVM.SearchModel != null)
+            {
+                phoneAppServeice.State["searchkey"] = _searchVM.SearchModel.SearchKey;
+                settings["searchkey"] = phoneAppServeice.State["searchkey"];
+            }
             // Only on forward navigation is the clear icon's visibility reset to match the text or
             // watermark.
             if (e.NavigationMode == NavigationMode.New)
@@ -176,12 +180,17 @@ namespace VelveNix.View
         }
 
         /// <summary>
-        /// Leaving by Back drops the results and OrgSearchKey, so the next visit starts empty.
+        /// Leaving by Back drops the results and OrgSearchKey, so the next visit starts empty. The
+        /// page goes back itself, so the key's own back navigation is cancelled.
         /// </summary>
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
         {
+            e.Cancel = true;
             RefreshSearchResults();
-            _searchVM.SearchModel.OrgSearchKey = null;
+            if (_searchVM.SearchModel != null)
+            {
+                _searchVM.SearchModel.OrgSearchKey = null;
+            }
             this.NavigationService.GoBack();
         }
 
