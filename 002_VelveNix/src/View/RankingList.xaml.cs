@@ -156,9 +156,11 @@ namespace VelveNix.View
 
         protected override void OnBackKeyPress(CancelEventArgs e)
         {
-            // Only a tile launch sends the back key to the main page.
+            // Only a tile launch sends the back key to the main page, in place of the key's own
+            // back navigation, which would leave the app.
             if (App.isFromRankShellTile)
             {
+                e.Cancel = true;
                 base.NavigationService.Navigate(new Uri("/../MainPage.xaml", UriKind.Relative));
             }
         }
@@ -177,12 +179,9 @@ namespace VelveNix.View
                         Loading();
                         RankCollectionVM.OnGetCategorySmallAlbums(7, (exception) =>
                         {
-                            // The loading indicator is closed only when the callback reports no
-                            // exception.
-                            if (exception == null)
-                            {
-                                CloseLoading();
-                            }
+                            // The loading indicator is closed whether or not the callback reports
+                            // an exception; a failed tab stays empty and loads again when reselected.
+                            CloseLoading();
                         });
                     }
                     else
@@ -198,10 +197,7 @@ namespace VelveNix.View
                         Loading();
                         RankCollectionVM.OnGetCategorySmallAlbums(2, (exception) =>
                         {
-                            if (exception == null)
-                            {
-                                CloseLoading();
-                            }
+                            CloseLoading();
                         });
                     }
                     else
@@ -215,10 +211,7 @@ namespace VelveNix.View
                         Loading();
                         RankCollectionVM.OnGetCategorySmallAlbums(6, (exception) =>
                         {
-                            if (exception == null)
-                            {
-                                CloseLoading();
-                            }
+                            CloseLoading();
                         });
                     }
                     else
@@ -232,10 +225,7 @@ namespace VelveNix.View
                         Loading();
                         RankCollectionVM.OnGetCategorySmallAlbums(1, (exception) =>
                         {
-                            if (exception == null)
-                            {
-                                CloseLoading();
-                            }
+                            CloseLoading();
                         });
                     }
                     else
@@ -249,10 +239,7 @@ namespace VelveNix.View
                         Loading();
                         RankCollectionVM.OnGetCategorySmallAlbums(4, (exception) =>
                         {
-                            if (exception == null)
-                            {
-                                CloseLoading();
-                            }
+                            CloseLoading();
                         });
                     }
                     else
@@ -266,10 +253,7 @@ namespace VelveNix.View
                         Loading();
                         RankCollectionVM.OnGetCategorySmallAlbums(10, (exception) =>
                         {
-                            if (exception == null)
-                            {
-                                CloseLoading();
-                            }
+                            CloseLoading();
                         });
                     }
                     else
@@ -283,10 +267,7 @@ namespace VelveNix.View
                         Loading();
                         RankCollectionVM.OnGetCategorySmallAlbums(5, (exception) =>
                         {
-                            if (exception == null)
-                            {
-                                CloseLoading();
-                            }
+                            CloseLoading();
                         });
                     }
                     else
@@ -300,10 +281,7 @@ namespace VelveNix.View
                         Loading();
                         RankCollectionVM.OnGetCategorySmallAlbums(3, (exception) =>
                         {
-                            if (exception == null)
-                            {
-                                CloseLoading();
-                            }
+                            CloseLoading();
                         });
                     }
                     else
@@ -317,10 +295,7 @@ namespace VelveNix.View
                         Loading();
                         RankCollectionVM.OnGetCategorySmallAlbums(9, (exception) =>
                         {
-                            if (exception == null)
-                            {
-                                CloseLoading();
-                            }
+                            CloseLoading();
                         });
                     }
                     else
@@ -334,10 +309,7 @@ namespace VelveNix.View
                         Loading();
                         RankCollectionVM.OnGetCategorySmallAlbums(11, (exception) =>
                         {
-                            if (exception == null)
-                            {
-                                CloseLoading();
-                            }
+                            CloseLoading();
                         });
                     }
                     else
