@@ -59,7 +59,7 @@ namespace VelveNix.View
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             // Stays -1 unless the saved pivot index is restored below. It is later used as the
-            // fallback tab when App.SelectedId is not set.
+            // fallback tab when App.SelectedId is not set, and only if it was restored.
             int pageId = -1;
             if (_albumCollectionVM == null)
             {
@@ -216,7 +216,7 @@ namespace VelveNix.View
                         {
                             pivotSortTypes.SelectedIndex = App.SelectedId;
                         }
-                        else
+                        else if (pageId > -1)
                         {
                             pivotSortTypes.SelectedIndex = pageId;
                         }
@@ -272,9 +272,11 @@ namespace VelveNix.View
         /// <param name="e"></param>
         protected override void OnBackKeyPress(CancelEventArgs e)
         {
-            // Only when the page was opened from a tile does the back key also request MainPage.
+            // Only when the page was opened from a tile does the back key request MainPage, in place
+            // of the key's own back navigation, which would leave the app.
             if (App.isFromListShellTile)
             {
+                e.Cancel = true;
                 this.NavigationService.Navigate(new Uri("/../MainPage.xaml", UriKind.RelativeOrAbsolute));
             }
         }
@@ -501,11 +503,12 @@ namespace VelveNix.View
                 Stream stream = Delay.LowProfileImageLoader.LoadCachedImage(new Uri(imgurl));
                 WriteableBitmap bitmapImage = new WriteableBitmap((int)120, (int)160);
                 bitmapImage.SetSource(stream);
+                stream.Dispose();
                 // Images used by tiles through an isostore URI must be under Shared/ShellContent.
                 string background = "Shared/ShellContent/tiles";
-                // The file name is the full album title, so two albums with the same title share
-                // one file.
-                var x = background + "/" + title + ".jpg";
+                // The file name is the full album title, with each character a file name cannot
+                // hold (such as '/') made '_', so two albums with the same title share one file.
+                var x = background + "/" + string.Join("_", title.Split(Path.GetInvalidFileNameChars())) + ".jpg";
                 using (IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication())
                 {
                     if (!storage.DirectoryExists(background))
