@@ -268,11 +268,16 @@ namespace VelveNix.ViewModel
                                     this.PageNumber = this._AlbumsNew.Count / 10;
                                     this.PageNumber += 1;
                                     // A count that is not a multiple of 10, such as 23, means the
-                                    // last page came back short, so no further request is made.
+                                    // last page came back short, so no further request is made
+                                    // and Busy is cleared here.
                                     if (this._AlbumsNew.Count % 10 == 0)
                                     {
                                         this.OnGetCategorySmallAlbums(5, exception =>
                                         { });
+                                    }
+                                    else
+                                    {
+                                        Busy = false;
                                     }
                                 }
                             });
@@ -315,6 +320,10 @@ namespace VelveNix.ViewModel
                                         this.OnGetCategorySmallAlbums(0, exception =>
                                         { });
                                     }
+                                    else
+                                    {
+                                        Busy = false;
+                                    }
                                 }
                             });
                         });
@@ -353,6 +362,10 @@ namespace VelveNix.ViewModel
                                     {
                                         this.OnGetCategorySmallAlbums(4, exception =>
                                         { });
+                                    }
+                                    else
+                                    {
+                                        Busy = false;
                                     }
                                 }
                             });
@@ -395,6 +408,10 @@ namespace VelveNix.ViewModel
                                         {
                                             this.OnSearchKeywords(null, exception =>
                                             { });
+                                        }
+                                        else
+                                        {
+                                            Busy = false;
                                         }
                                     }
                                 });
@@ -583,8 +600,8 @@ namespace VelveNix.ViewModel
                                 {
                                     this.ResolveTestAlbumPage(albumPage, sortId);
                                     exception = null;
-                                    // Busy and IsShow are cleared only after the page has been
-                                    // added without error.
+                                    // Busy and IsShow are cleared once the page has been added;
+                                    // a failed request or page clears them below.
                                     Busy = false;
                                     IsShow = false;
                                     // Runs after the new items are in the list so that those
@@ -595,6 +612,11 @@ namespace VelveNix.ViewModel
                                 {
                                     exception = ex;
                                 }
+                            }
+                            if (exception != null)
+                            {
+                                Busy = false;
+                                IsShow = false;
                             }
                             complete(exception);
                         });
