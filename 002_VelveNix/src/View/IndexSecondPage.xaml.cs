@@ -87,7 +87,7 @@ namespace VelveNix.View
                             Loading();
                         }
                         // With data already held, no request is made. The tabs are only trimmed to
-                        // the known category count.
+                        // the known category count, and the spinner shown above is closed.
                         if (_mainVM.CurrentSmallAlbumCollection1 == null
                             || _mainVM.CurrentSmallAlbumCollection2 == null
                             || _mainVM.CurrentSmallAlbumCollection3 == null
@@ -101,6 +101,7 @@ namespace VelveNix.View
                         else
                         {
                             SetItems();
+                            CloseLoading();
                         }
                         // This is cleared after the first New navigation, so later visits skip the
                         // spinner when data is present.
@@ -422,7 +423,10 @@ namespace VelveNix.View
             CloseLoading();
             }
             catch 
-            {}
+            {
+                CloseLoading();
+                ShowDataErrDialog();
+            }
           
         }
         private void GetSelectedItem()
@@ -460,11 +464,17 @@ namespace VelveNix.View
                 CommonDataService.GetXmlData(uri1, (xDoc, except) =>
                 {                    
                     // Only a reply without an exception replaces App.AppXmlData and fills the
-                    // tabs. A failed reply changes nothing on the page.
+                    // tabs. A failed reply closes the spinner and shows the error panel, whose
+                    // refresh asks again.
                     if (except == null)
                     {
                         App.AppXmlData = xDoc;
                         GetIndexSecDataSource();
+                    }
+                    else
+                    {
+                        CloseLoading();
+                        ShowDataErrDialog();
                     }
 
                 });
