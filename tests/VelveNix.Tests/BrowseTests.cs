@@ -1,4 +1,7 @@
+using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Net;
+using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -73,6 +76,44 @@ namespace VelveNix.Tests
         }
 
         [Fact]
+        public void Category_page_that_fails_to_load_offers_the_error_panel_and_refresh_loads_it()
+        {
+            StartAtHome();
+            IndexSecondPage page;
+            using (new TestProxy(line => null))
+            {
+                Emulator.Navigate("/View/IndexSecondPage.xaml");
+                page = WaitForPage<IndexSecondPage>();
+                var panel = Named<UIElement>(page, "DataErrGrid");
+                Assert.True(Until(() => panel.Visibility == Visibility.Visible));
+            }
+            var pivot = Named<Pivot>(page, "pivotIndexCategories");
+            Emulator.Click(Emulator.Find<Button>(page, b => (string)b.Content == "Refresh"));
+            Assert.True(Until(() => pivot.Items.Count == 12 && pivot.IsHitTestVisible));
+        }
+
+        [Fact]
+        public void Category_page_restored_after_tombstoning_opens_again_ready()
+        {
+            var home = StartAtHome();
+            TapItem(Named<ListBox>(home, "lbIndexFocus"), "电视剧");
+            WaitForPage<IndexSecondPage>();
+            Emulator.Deactivate();
+            Emulator.Tombstone();
+            FreshProcess();
+            Emulator.Reactivate(typeof(VelveNix.App));
+            var page = WaitForPage<IndexSecondPage>();
+            Assert.True(Until(() => Named<Pivot>(page, "pivotIndexCategories").Items.Count == 12));
+
+            Emulator.Back();
+            WaitForPage<MainPage>();
+            Emulator.Navigate("/View/IndexSecondPage.xaml");
+            page = WaitForPage<IndexSecondPage>();
+            var pivot = Named<Pivot>(page, "pivotIndexCategories");
+            Assert.True(Until(() => pivot.Items.Count == 12 && pivot.IsHitTestVisible));
+        }
+
+        [Fact]
         public void Channel_opens_on_its_newest_page_loads_a_tab_when_selected_and_the_next_page_at_the_end()
         {
             var home = StartAtHome();
@@ -90,6 +131,11 @@ namespace VelveNix.Tests
             Assert.True(Until(() => vm.AlbumsNew.Count == 11));
             Text(Named<ListBox>(page, "New"), "音乐欣赏");
             Assert.Equal(10, vm.AlbumsHot.Count);
+            // The last page came back short: nothing more is asked and the busy flag drops.
+            Assert.True(Until(() => !vm.Busy));
+            Emulator.ScrollToEnd(Named<ListBox>(page, "New"));
+            Assert.True(Until(() => !vm.Busy));
+            Assert.Equal(11, vm.AlbumsNew.Count);
         }
 
         [Fact]
@@ -112,6 +158,40 @@ namespace VelveNix.Tests
         }
 
         [Fact]
+        public void Album_titled_with_a_slash_pins_with_its_cached_image()
+        {
+            var home = StartAtHome();
+            var server = WebRequest.DefaultWebProxy;
+            using (new TestProxy(line => new WebClient { Proxy = server, Encoding = Encoding.UTF8 }.DownloadString(line.Split(' ')[1]).Replace("青石巷", "青石/巷")))
+            {
+                TapItem(Named<ListBox>(home, "lbChannels"), "电视剧");
+                var page = WaitForPage<ListTest>();
+                Assert.True(Until(() => Albums.AlbumsNew != null && Albums.AlbumsNew.Count == 3));
+                var store = IsolatedStorageFile.GetUserStoreForApplication();
+                store.CreateDirectory("ImageCache");
+                store.CreateFile("ImageCache/" + Delay.LowProfileImageLoader.GetParsePath(Albums.AlbumsNew.First(a => a.Title == "青石/巷").ImgUrl)).Dispose();
+                PinItem(Named<ListBox>(page, "New"), "青石/巷");
+            }
+            Assert.StartsWith("IsoStore:/Shared/ShellContent/tiles/", Tile("/View/DetailPage.xaml?FromDetail=DetailPage100004_2").Data.BackgroundImage.OriginalString);
+            Assert.IsType<ListTest>(Emulator.Ui(() => Emulator.Frame.Content));
+        }
+
+        [Fact]
+        public void Channel_that_fails_to_load_clears_its_busy_flags()
+        {
+            var home = StartAtHome();
+            var vm = Albums;
+            using (var proxy = new TestProxy(line => null))
+            {
+                TapItem(Named<ListBox>(home, "lbChannels"), "公开课");
+                WaitForPage<ListTest>();
+                Assert.True(proxy.Requests.TryTake(out string request, Patience));
+                Assert.Contains("iface10", request);
+                Assert.True(Until(() => !vm.Busy && !vm.IsShow));
+            }
+        }
+
+        [Fact]
         public void Channel_tile_opens_its_channel_and_entertainment_has_no_top_rated_tab()
         {
             Start("/View/ListTest.xaml?FromChannel=Channel7");
@@ -121,6 +201,11 @@ namespace VelveNix.Tests
             Assert.Equal("娱乐", vm.CurrentChannelCategory.Name);
             Assert.Equal("片场直击：新片发布会", vm.AlbumsNew[0].Title);
             Assert.Equal(2, Emulator.Ui(() => Named<Pivot>(page, "pivotSortTypes").Items.Count));
+
+            // Back goes to the home page, not out of the app.
+            Emulator.Back();
+            WaitForPage<MainPage>();
+            Assert.DoesNotContain(Emulator.Shown, s => s.StartsWith("Closed"));
         }
 
         [Fact]
@@ -157,6 +242,26 @@ namespace VelveNix.Tests
             var ranks = Resource<RankCollectionViewModel>("RankCollectionViewModelDataSource");
             Assert.True(Until(() => ranks.AlbumsZongYi.Count == 3));
             Assert.Equal(2, Emulator.Ui(() => Named<Pivot>(page, "pivotRank").SelectedIndex));
+
+            // Back goes to the home page, not out of the app.
+            Emulator.Back();
+            WaitForPage<MainPage>();
+            Assert.DoesNotContain(Emulator.Shown, s => s.StartsWith("Closed"));
+        }
+
+        [Fact]
+        public void Ranking_that_fails_to_load_closes_its_loading_panel()
+        {
+            StartAtHome();
+            using (var proxy = new TestProxy(line => null))
+            {
+                Emulator.Navigate("/View/RankingList.xaml?pivotselectedindex=1");
+                var page = WaitForPage<RankingList>();
+                Assert.True(proxy.Requests.TryTake(out string request, Patience));
+                Assert.Contains("iface32", request);
+                var panel = Named<UIElement>(page, "defaultPanel");
+                Assert.True(Until(() => panel.Visibility == Visibility.Collapsed));
+            }
         }
 
         [Fact]
