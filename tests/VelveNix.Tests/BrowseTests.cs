@@ -136,6 +136,13 @@ namespace VelveNix.Tests
             Emulator.ScrollToEnd(Named<ListBox>(page, "New"));
             Assert.True(Until(() => !vm.Busy));
             Assert.Equal(11, vm.AlbumsNew.Count);
+
+            // A first search after paging a channel starts at its own first page.
+            Emulator.Back();
+            WaitForPage<MainPage>();
+            Emulator.Navigate("/View/SearchResult.xaml?searchkey=" + Utility.ToUTF8("青石"));
+            WaitForPage<SearchResult>();
+            Assert.True(Until(() => vm.CurrentAlbums != null && vm.CurrentAlbums.Count == 1));
         }
 
         [Fact]

@@ -62,6 +62,9 @@ namespace VelveNix.View
                             txtSearchKey.Text = _searchKey;
                             if (_searchVM.SearchModel == null)
                             {
+                                // The page counter is shared with the channel lists, so a first
+                                // search starts it at page 1.
+                                _searchVM.PageNumber = 1;
                                 _searchVM.SearchModel = new SearchModel();
                             }
                             else
