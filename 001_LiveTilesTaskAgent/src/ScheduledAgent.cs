@@ -252,8 +252,8 @@ namespace LiveTilesTaskAgent
                     {
                         // The response's album_id, not the request, decides which tiles match, so
                         // an echoed id that differs updates nothing.
-                        string albumid = xml.Element("response").Element("result").Element("album").Element("album_id").Value.ToString();
-                        string count = xml.Element("response").Element("result").Element("album").Element("episode_count").Value.ToString();
+                        string albumid = xml.Element("response").Element("result").Element("album").Element("album_id").Value;
+                        string count = xml.Element("response").Element("result").Element("album").Element("episode_count").Value;
 
                         detailUrlList.ToList().ForEach(item =>
                             {
@@ -294,9 +294,9 @@ namespace LiveTilesTaskAgent
                     if (xml.Element("response").Element("header").Element("respcode").Value == "0")
                     {
                         // Only the first album element is read, matching the page_size=1 request.
-                        string categoryid = xml.Element("response").Element("result").Element("album").Element("category_id").Value.ToString();
-                        string imgurl = xml.Element("response").Element("result").Element("album").Element("img").Value.ToString();
-                        string title = xml.Element("response").Element("result").Element("album").Element("title").Value.ToString();
+                        string categoryid = xml.Element("response").Element("result").Element("album").Element("category_id").Value;
+                        string imgurl = xml.Element("response").Element("result").Element("album").Element("img").Value;
+                        string title = xml.Element("response").Element("result").Element("album").Element("title").Value;
 
                         // Titles longer than 7 characters become 7 characters plus "...", e.g.
                         // "ABCDEFGHIJ" shows as "ABCDEFG...". The shortened title is also what is
