@@ -325,8 +325,7 @@ namespace VelveNix.Library.Helper
                 IsolatedStorageFileStream stream = userStore.OpenFile(_downloadFileName, FileMode.Open, FileAccess.ReadWrite);
                 XElement root = XElement.Load(stream);
                 stream.Close();
-                int count = (from s in root.Elements("album") select s).Count();
-                return count;
+                return (from s in root.Elements("album") select s).Count();
             }
             return 0;
         }

@@ -95,50 +95,43 @@ namespace VelveNix.Library.Helper
         {
             // If the property value is null, ToString throws. The same holds for the readers
             // below.
-            string DeviceManufacturer = DeviceExtendedProperties.GetValue("DeviceManufacturer").ToString();
-            return DeviceManufacturer;
+            return DeviceExtendedProperties.GetValue("DeviceManufacturer").ToString();
         }
 
         //返回当前APP应用程序内存使用情况
         public static string GetApplicationCurrentMemoryUsage()
         {
-            string ApplicationCurrentMemoryUsage = DeviceExtendedProperties.GetValue("ApplicationCurrentMemoryUsage").ToString();
-            return ApplicationCurrentMemoryUsage;
+            return DeviceExtendedProperties.GetValue("ApplicationCurrentMemoryUsage").ToString();
         }
 
         //返回设备名称
         public static string GetDeviceName()
         {
-            string DeviceName = DeviceExtendedProperties.GetValue("DeviceName").ToString();
-            return DeviceName;
+            return DeviceExtendedProperties.GetValue("DeviceName").ToString();
         }
 
         //返回设备Firmware版本
         public static string GetDeviceFirmwareVersion()
         {
-            string DeviceFirmwareVersion = DeviceExtendedProperties.GetValue("DeviceFirmwareVersion").ToString();
-            return DeviceFirmwareVersion;
+            return DeviceExtendedProperties.GetValue("DeviceFirmwareVersion").ToString();
         }
 
         //返回设备硬件版本
         public static string GetDeviceHardwareVersion()
         {
-            string DeviceHardwareVersion = DeviceExtendedProperties.GetValue("DeviceHardwareVersion").ToString();
-            return DeviceHardwareVersion;
+            return DeviceExtendedProperties.GetValue("DeviceHardwareVersion").ToString();
         }
 
         //返回设备总内存
         public static string GetDeviceTotalMemory()
         {
-            string DeviceTotalMemory = DeviceExtendedProperties.GetValue("DeviceTotalMemory").ToString();
-            return DeviceTotalMemory;
+            return DeviceExtendedProperties.GetValue("DeviceTotalMemory").ToString();
         }
 
         //返回当前APP应用程序内存使用峰值
         public static string GetApplicationPeakMemoryUsage()
         {
-            string ApplicationPeakMemoryUsage = DeviceExtendedProperties.GetValue("ApplicationPeakMemoryUsage").ToString();
-            return ApplicationPeakMemoryUsage;
+            return DeviceExtendedProperties.GetValue("ApplicationPeakMemoryUsage").ToString();
         }
 
     }

@@ -111,8 +111,8 @@ namespace VelveNix.Library.Helper
                 }
                 else
                 {
-                    var query_1 = rootElement.Element(element.Name);
-                    if (query_1 == null)
+                    var storedElement = rootElement.Element(element.Name);
+                    if (storedElement == null)
                     {
                         rootElement.Add(element);
                     }
@@ -120,8 +120,8 @@ namespace VelveNix.Library.Helper
                     {
                         // The element is matched by name, so only the first child with that name
                         // is ever read or changed.
-                        var anyElement2 = rootElement.Element(element.Name).Element("RemindType");
-                        if (anyElement2 == null)
+                        var remindTypeElement = rootElement.Element(element.Name).Element("RemindType");
+                        if (remindTypeElement == null)
                         {
                             // When stored RemindType is missing it is set to
                             // NetworkHelper.Remind_EveryTime, and the incoming element's value is
@@ -132,11 +132,11 @@ namespace VelveNix.Library.Helper
                         {
                             // Needs the incoming element to carry a RemindType child, or reading
                             // its Value throws.
-                            anyElement2.Value = element.Element("RemindType").Value;
+                            remindTypeElement.Value = element.Element("RemindType").Value;
                         }
 
-                        var anyElement4 = rootElement.Element(element.Name).Element("RemindTime");
-                        if (anyElement4 == null)
+                        var remindTimeElement = rootElement.Element(element.Name).Element("RemindTime");
+                        if (remindTimeElement == null)
                         {
                             // RemindTime starts at "0" and then rises by one on each later update,
                             // for example "0", then "1", then "2".
@@ -144,7 +144,7 @@ namespace VelveNix.Library.Helper
                         }
                         else
                         {
-                            anyElement4.Value = (Utility.ToInt32(anyElement4.Value) + 1).ToString();
+                            remindTimeElement.Value = (Utility.ToInt32(remindTimeElement.Value) + 1).ToString();
                         }
                     }
                 }
@@ -183,21 +183,21 @@ namespace VelveNix.Library.Helper
                 }
                 else
                 {
-                    var query_1 = rootElement.Element(element.Name);
-                    if (query_1 == null)
+                    var storedElement = rootElement.Element(element.Name);
+                    if (storedElement == null)
                     {
                         rootElement.Add(element);
                     }
                     else
                     {
-                        var anyElement2 = rootElement.Element(element.Name).Element("FirstSkip");
-                        if (anyElement2 == null)
+                        var firstSkipElement = rootElement.Element(element.Name).Element("FirstSkip");
+                        if (firstSkipElement == null)
                         {
                             rootElement.Element(element.Name).Add(new XElement("FirstSkip", "True"));
                         }
                         else
                         {
-                            anyElement2.Value = "False";
+                            firstSkipElement.Value = "False";
                            
                         }
 
@@ -238,21 +238,21 @@ namespace VelveNix.Library.Helper
                 }
                 else
                 {
-                    var query_1 = rootElement.Element(element.Name);
-                    if (query_1 == null)
+                    var storedElement = rootElement.Element(element.Name);
+                    if (storedElement == null)
                     {
                         rootElement.Add(element);
                     }
                     else
                     {
-                        var anyElement2 = rootElement.Element(element.Name).Element("FirstShellTile");
-                        if (anyElement2 == null)
+                        var firstShellTileElement = rootElement.Element(element.Name).Element("FirstShellTile");
+                        if (firstShellTileElement == null)
                         {
                             rootElement.Element(element.Name).Add(new XElement("FirstShellTile", "True"));
                         }
                         else
                         {
-                            anyElement2.Value = "False";
+                            firstShellTileElement.Value = "False";
 
                         }
 
@@ -407,7 +407,7 @@ namespace VelveNix.Library.Helper
             // Makes sure the file exists, because the private adders do nothing when it is
             // missing.
             CreateFileAndDirectory(_historyDir, _historyName);
-            if (albumNode.Element("category_id").Value.ToString() == "1" || albumNode.Element("category_id").Value.ToString() == "2" ||albumNode.Element("category_id").Value.ToString() == "4")
+            if (albumNode.Element("category_id").Value == "1" || albumNode.Element("category_id").Value == "2" ||albumNode.Element("category_id").Value == "4")
             {
                 HistoryAdd(albumNode, _historyName);
             }
