@@ -227,7 +227,7 @@ namespace VelveNix.View
 
                 if (IsShowMsg)
                 {
-                    if ((((XElement)App.CurrentAlbum).Element("TvSets").Value).ToInt32() > 1)
+                    if (App.CurrentAlbum.Element("TvSets").Value.ToInt32() > 1)
                     {
                         ShowSkipMessage(PromtMessage.MsgMulti, 3000);
                     }
@@ -446,7 +446,7 @@ namespace VelveNix.View
             {
                 // The loading overlay is shown only when a further episode follows, that is, when
                 // the order is below episode_count.
-                if ((((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("order").Value).ToInt32() < (((XElement)App.CurrentAlbum).Element("episode_count").Value).ToInt32())
+                if (App.CurrentAlbum.Element("episodes").Element("episode").Element("order").Value.ToInt32() < App.CurrentAlbum.Element("episode_count").Value.ToInt32())
                 {
                     focusProgressBar.Text = "正在请求数据...";
                     progressBar.Visibility = Visibility.Visible;
@@ -458,8 +458,8 @@ namespace VelveNix.View
 
                 if (App.CurrentAlbum != null)
                 {
-                    ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("desc").Value = PromtMessage.MsgHistoryDesc;
-                    ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("played_time").Value = DordaTorPlayer.NaturalDuration.TimeSpan.TotalSeconds.ToString();
+                    App.CurrentAlbum.Element("episodes").Element("episode").Element("desc").Value = PromtMessage.MsgHistoryDesc;
+                    App.CurrentAlbum.Element("episodes").Element("episode").Element("played_time").Value = DordaTorPlayer.NaturalDuration.TimeSpan.TotalSeconds.ToString();
                     LocalFileHelper.HistoryAdd(App.CurrentAlbum);
                 }
                 // Posts at most once per opened video. MediaOpened clears IsSend.
@@ -500,25 +500,25 @@ namespace VelveNix.View
                 }
 
                 //本地视频处理
-                if ((((XElement)App.CurrentAlbum).Element("TvSets").Value).ToInt32() > 1)
+                if (App.CurrentAlbum.Element("TvSets").Value.ToInt32() > 1)
                 {
-                    int neworder = (((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("order").Value).ToInt32();
+                    int neworder = App.CurrentAlbum.Element("episodes").Element("episode").Element("order").Value.ToInt32();
 
-                    if (neworder < (((XElement)App.CurrentAlbum).Element("episode_count").Value).ToInt32())
+                    if (neworder < App.CurrentAlbum.Element("episode_count").Value.ToInt32())
                     {
-                        if (BackgroundFileHelper.IsNextVideoExists(((XElement)App.CurrentAlbum).Element("album_id").Value, (((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("order").Value)))
+                        if (BackgroundFileHelper.IsNextVideoExists(App.CurrentAlbum.Element("album_id").Value, App.CurrentAlbum.Element("episodes").Element("episode").Element("order").Value))
                         {
                             // Downloaded episodes are looked up by album id and the next order
                             // number, current + 1.
-                            XElement xelement = BackgroundFileHelper.GetNextAlbum(((XElement)App.CurrentAlbum).Element("album_id").Value, ((((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("order").Value).ToInt32() + 1));
+                            XElement xelement = BackgroundFileHelper.GetNextAlbum(App.CurrentAlbum.Element("album_id").Value, (App.CurrentAlbum.Element("episodes").Element("episode").Element("order").Value.ToInt32() + 1));
 
                             if (xelement != null)
                             {
-                                App.InitUrl = ((XElement)((XElement)((XElement)xelement).Element("episodes")).Element("episode")).Element("url").Value;
-                                App.TV_ID = ((XElement)((XElement)((XElement)xelement).Element("episodes")).Element("episode")).Element("tv_id").Value;
-                                App.VedioTitle = ((XElement)((XElement)((XElement)xelement).Element("episodes")).Element("episode")).Element("tv_name").Value;
-                                App.Start_Time = ((XElement)((XElement)((XElement)xelement).Element("episodes")).Element("episode")).Element("start_time").Value.ToInt32();
-                                App.End_Time = ((XElement)((XElement)((XElement)xelement).Element("episodes")).Element("episode")).Element("end_time").Value.ToInt32();
+                                App.InitUrl = xelement.Element("episodes").Element("episode").Element("url").Value;
+                                App.TV_ID = xelement.Element("episodes").Element("episode").Element("tv_id").Value;
+                                App.VedioTitle = xelement.Element("episodes").Element("episode").Element("tv_name").Value;
+                                App.Start_Time = xelement.Element("episodes").Element("episode").Element("start_time").Value.ToInt32();
+                                App.End_Time = xelement.Element("episodes").Element("episode").Element("end_time").Value.ToInt32();
                                 App.PlayedTime = 0;
                                 App.CurrentAlbum = xelement;
                                 App.FromPlay = true;
@@ -767,14 +767,14 @@ namespace VelveNix.View
                             data = string.Format(PromtMessage.MsgNormalTime, (int)PlayTime.TotalMinutes);
                         }
 
-                        ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("desc").Value = data;
-                        ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("played_time").Value = PlayTime.TotalSeconds.ToString();
+                        App.CurrentAlbum.Element("episodes").Element("episode").Element("desc").Value = data;
+                        App.CurrentAlbum.Element("episodes").Element("episode").Element("played_time").Value = PlayTime.TotalSeconds.ToString();
 
                         LocalFileHelper.HistoryAdd(App.CurrentAlbum);
 
                         App.VvData.PlayLog_IsVideo3 = "1";
                         App.VvData.PlayLog_Play_Duration = PlayTime.TotalMilliseconds.ToString();
-                        if (((String)App.VvData.PlayLog_Play_Duration).ToInt32() > 0)
+                        if (App.VvData.PlayLog_Play_Duration.ToInt32() > 0)
                         {
                             App.VvData.PlayLog_IsVV2 = "1";
                             App.VvData.PlayLog_IsVideo2 = "1";
@@ -805,18 +805,18 @@ namespace VelveNix.View
                                 {
                                     App.VvData.PlayLog_IsVideo2 = "0";
                                 }
-                                if (((String)App.VvData.PlayLog_Play_Duration).ToInt32() > 0)
+                                if (App.VvData.PlayLog_Play_Duration.ToInt32() > 0)
                                 {
                                     App.VvData.PlayLog_IsVV2 = "1";
                                     App.VvData.PlayLog_IsVideo2 = "1";
                                 }
 
-                                string test = MakeVvPostData(App.VvData);
+                                string postData = MakeVvPostData(App.VvData);
                                 // Substring(3) drops the "vv=" prefix before queueing, matching
                                 // what ResponseCallbackS stores after a failed post. The newest entry
                                 // carries the older queued ones, as a failed post's does.
                                 string queued = VvLogFileHelper.GetFailedLog();
-                                VvLogFileHelper.FailedLogAdd(queued != null ? test.Substring(3) + "\n" + queued : test.Substring(3));
+                                VvLogFileHelper.FailedLogAdd(queued != null ? postData.Substring(3) + "\n" + queued : postData.Substring(3));
                             }
                         
                     }
@@ -839,18 +839,18 @@ namespace VelveNix.View
                     {
                         App.VvData.PlayLog_IsVideo2 = "0";
                     }
-                    if (((String)App.VvData.PlayLog_Play_Duration).ToInt32() > 0)
+                    if (App.VvData.PlayLog_Play_Duration.ToInt32() > 0)
                     {
                         App.VvData.PlayLog_IsVV2 = "1";
                         App.VvData.PlayLog_IsVideo2 = "1";
                     }
 
-                    string test = MakeVvPostData(App.VvData);
+                    string postData = MakeVvPostData(App.VvData);
                     // This goes to the secondary store, not the main failed-log queue.
                     // OnNavigatedTo deletes it when the page is returned to, because the session
                     // continues and will be logged again. ReadCallback sends and deletes it with
                     // the next post otherwise.
-                    VvLogFileHelper.FailedLogAdd1(test.Substring(3));
+                    VvLogFileHelper.FailedLogAdd1(postData.Substring(3));
                     // Positions of 3 s or less are not saved, so the previous saved position
                     // stays.
                     if (DordaTorPlayer.Position.TotalSeconds > 3)
@@ -1052,13 +1052,13 @@ namespace VelveNix.View
                             if (LocalFileHelper.IsAlbumExists(App.TV_ID.ToInt32()))
                             {
                                 XElement album = LocalFileHelper.GetAlbumInfo(App.TV_ID.ToInt32());
-                                if (App.TV_ID == ((XElement)((XElement)((XElement)album).Element("episodes")).Element("episode")).Element("tv_id").Value)
+                                if (App.TV_ID == album.Element("episodes").Element("episode").Element("tv_id").Value)
                                 {
                                     // The resume position comes from the history entry only when
                                     // its tv_id matches the current episode.
-                                    App.PlayedTime = ((XElement)((XElement)((XElement)album).Element("episodes")).Element("episode")).Element("played_time").Value.ToDouble();
-                                    App.Start_Time = ((XElement)((XElement)((XElement)album).Element("episodes")).Element("episode")).Element("start_time").Value.ToInt32();
-                                    App.End_Time = ((XElement)((XElement)((XElement)album).Element("episodes")).Element("episode")).Element("end_time").Value.ToInt32(); if (((XElement)((XElement)((XElement)album).Element("episodes")).Element("episode")).Element("desc").Value == PromtMessage.MsgHistoryDesc)
+                                    App.PlayedTime = album.Element("episodes").Element("episode").Element("played_time").Value.ToDouble();
+                                    App.Start_Time = album.Element("episodes").Element("episode").Element("start_time").Value.ToInt32();
+                                    App.End_Time = album.Element("episodes").Element("episode").Element("end_time").Value.ToInt32(); if (album.Element("episodes").Element("episode").Element("desc").Value == PromtMessage.MsgHistoryDesc)
                                     {
                                         App.PlayedTime = 0;
                                     }
@@ -1143,21 +1143,20 @@ namespace VelveNix.View
         /// </summary>
         private XElement InitNextAlbum(Episode episode, XElement xelement)
         {
-            XElement tempAlbum = xelement;
-            if (tempAlbum != null)
+            if (xelement != null)
             {
-                ((XElement)((XElement)((XElement)tempAlbum).Element("episodes")).Element("episode")).Element("tv_file_len").Value = episode.FileLen;
-                ((XElement)((XElement)((XElement)tempAlbum).Element("episodes")).Element("episode")).Element("start_time").Value = episode.StartTime.ToString();
-                ((XElement)((XElement)((XElement)tempAlbum).Element("episodes")).Element("episode")).Element("end_time").Value = episode.EndTime.ToString();
-                ((XElement)((XElement)((XElement)tempAlbum).Element("episodes")).Element("episode")).Element("tv_duration").Value = episode.TvDuration.ToString();
-                ((XElement)((XElement)((XElement)tempAlbum).Element("episodes")).Element("episode")).Element("url").Value = episode.EpisodeUrl;
-                ((XElement)((XElement)((XElement)tempAlbum).Element("episodes")).Element("episode")).Element("tv_id").Value = episode.Id.ToString();
-                ((XElement)((XElement)((XElement)tempAlbum).Element("episodes")).Element("episode")).Element("order").Value = episode.Order.ToString();
-                ((XElement)((XElement)((XElement)tempAlbum).Element("episodes")).Element("episode")).Element("tv_name").Value = episode.Name;
-                ((XElement)((XElement)((XElement)tempAlbum).Element("episodes")).Element("episode")).Element("played_time").Value = "0";
-                ((XElement)((XElement)((XElement)tempAlbum).Element("episodes")).Element("episode")).Element("desc").Value = "0";
+                xelement.Element("episodes").Element("episode").Element("tv_file_len").Value = episode.FileLen;
+                xelement.Element("episodes").Element("episode").Element("start_time").Value = episode.StartTime.ToString();
+                xelement.Element("episodes").Element("episode").Element("end_time").Value = episode.EndTime.ToString();
+                xelement.Element("episodes").Element("episode").Element("tv_duration").Value = episode.TvDuration.ToString();
+                xelement.Element("episodes").Element("episode").Element("url").Value = episode.EpisodeUrl;
+                xelement.Element("episodes").Element("episode").Element("tv_id").Value = episode.Id.ToString();
+                xelement.Element("episodes").Element("episode").Element("order").Value = episode.Order.ToString();
+                xelement.Element("episodes").Element("episode").Element("tv_name").Value = episode.Name;
+                xelement.Element("episodes").Element("episode").Element("played_time").Value = "0";
+                xelement.Element("episodes").Element("episode").Element("desc").Value = "0";
             }
-            return tempAlbum;
+            return xelement;
         }
         #endregion
 
@@ -1400,7 +1399,6 @@ namespace VelveNix.View
             // 0.5. The Slider clamps values outside its 0..1 range. Setting Value raises
             // ProgressSlider_ValueChanged, which performs the seek.
             double value = (mousePosition.X - 10) / (750);
-            double value2 = ProgressSlider.Value;
             ProgressSlider.Value = value;
         }
 
@@ -1557,7 +1555,7 @@ namespace VelveNix.View
         /// Maps the network type to the code written into the log record. Unknown types and no
         /// network both give 0.
         /// </summary>
-        private int GetNet_work()
+        private int GetNetWorkCode()
         {
             if (!App.CkeckNetWorkIsAvailable())
             {
@@ -1679,11 +1677,11 @@ namespace VelveNix.View
             {
                 XElement album = LocalFileHelper.GetAlbumInfo(App.TV_ID.ToInt32());
 
-                if (App.TV_ID == ((XElement)((XElement)((XElement)album).Element("episodes")).Element("episode")).Element("tv_id").Value)
+                if (App.TV_ID == album.Element("episodes").Element("episode").Element("tv_id").Value)
                 {
-                    App.PlayedTime = ((XElement)((XElement)((XElement)album).Element("episodes")).Element("episode")).Element("played_time").Value.ToDouble();
-                    App.Start_Time = ((XElement)((XElement)((XElement)album).Element("episodes")).Element("episode")).Element("start_time").Value.ToInt32();
-                    App.End_Time = ((XElement)((XElement)((XElement)album).Element("episodes")).Element("episode")).Element("end_time").Value.ToInt32(); if (((XElement)((XElement)((XElement)album).Element("episodes")).Element("episode")).Element("desc").Value == PromtMessage.MsgHistoryDesc)
+                    App.PlayedTime = album.Element("episodes").Element("episode").Element("played_time").Value.ToDouble();
+                    App.Start_Time = album.Element("episodes").Element("episode").Element("start_time").Value.ToInt32();
+                    App.End_Time = album.Element("episodes").Element("episode").Element("end_time").Value.ToInt32(); if (album.Element("episodes").Element("episode").Element("desc").Value == PromtMessage.MsgHistoryDesc)
                     {
                         App.PlayedTime = 0;
                     }
@@ -1799,10 +1797,10 @@ namespace VelveNix.View
                                 IsShackSend = false;
                                 if (App.CategoryID != 6 && App.CategoryID != 102 && App.CategoryID != 14)
                                 {
-                                    if ((((XElement)App.CurrentAlbum).Element("TvSets").Value).ToInt32() > 1)
+                                    if (App.CurrentAlbum.Element("TvSets").Value.ToInt32() > 1)
                                     {
 
-                                        if ((((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("order").Value).ToInt32() < (((XElement)App.CurrentAlbum).Element("episode_count").Value).ToInt32())
+                                        if (App.CurrentAlbum.Element("episodes").Element("episode").Element("order").Value.ToInt32() < App.CurrentAlbum.Element("episode_count").Value.ToInt32())
                                         {
                                             // Tells MediaOpened to show the multi- or
                                             // single-episode prompt once the next video opens.
@@ -1813,17 +1811,17 @@ namespace VelveNix.View
                                             focusProgressBar.IsOnProgress = true;
 
                                             //从下载视频中读取数据。
-                                            if (BackgroundFileHelper.IsNextVideoExists(((XElement)App.CurrentAlbum).Element("album_id").Value, (((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("order").Value)))
+                                            if (BackgroundFileHelper.IsNextVideoExists(App.CurrentAlbum.Element("album_id").Value, App.CurrentAlbum.Element("episodes").Element("episode").Element("order").Value))
                                             {
-                                                XElement xelement = BackgroundFileHelper.GetNextAlbum(((XElement)App.CurrentAlbum).Element("album_id").Value, ((((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("order").Value).ToInt32() + 1));
+                                                XElement xelement = BackgroundFileHelper.GetNextAlbum(App.CurrentAlbum.Element("album_id").Value, (App.CurrentAlbum.Element("episodes").Element("episode").Element("order").Value.ToInt32() + 1));
 
                                                 if (xelement != null)
                                                 {
-                                                    App.InitUrl = ((XElement)((XElement)((XElement)xelement).Element("episodes")).Element("episode")).Element("url").Value;
-                                                    App.TV_ID = ((XElement)((XElement)((XElement)xelement).Element("episodes")).Element("episode")).Element("tv_id").Value;
-                                                    App.VedioTitle = ((XElement)((XElement)((XElement)xelement).Element("episodes")).Element("episode")).Element("tv_name").Value;
-                                                    App.Start_Time = ((XElement)((XElement)((XElement)xelement).Element("episodes")).Element("episode")).Element("start_time").Value.ToInt32();
-                                                    App.End_Time = ((XElement)((XElement)((XElement)xelement).Element("episodes")).Element("episode")).Element("end_time").Value.ToInt32();
+                                                    App.InitUrl = xelement.Element("episodes").Element("episode").Element("url").Value;
+                                                    App.TV_ID = xelement.Element("episodes").Element("episode").Element("tv_id").Value;
+                                                    App.VedioTitle = xelement.Element("episodes").Element("episode").Element("tv_name").Value;
+                                                    App.Start_Time = xelement.Element("episodes").Element("episode").Element("start_time").Value.ToInt32();
+                                                    App.End_Time = xelement.Element("episodes").Element("episode").Element("end_time").Value.ToInt32();
                                                     App.PlayedTime = 0;
                                                     App.CurrentAlbum = xelement;
                                                     App.FromPlay = true;
@@ -1838,7 +1836,7 @@ namespace VelveNix.View
                                             }
                                             else
                                             {
-                                                int neworder = (((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("order").Value).ToInt32();
+                                                int neworder = App.CurrentAlbum.Element("episodes").Element("episode").Element("order").Value.ToInt32();
                                                 DateTime tempTime = DateTime.Now;
                                                 Uri uri = new Uri(UrlHelper.MakeSimpleRequestUrl("iface3", App.CurrentContext.Did) + "&album_id=" + App.AlbumID + "&version=" + App.Version, UriKind.Absolute);
                                                 CommonDataService.GetAlbumInfo(uri, (album, smallAlbum, exception) =>
@@ -2154,8 +2152,8 @@ namespace VelveNix.View
                     data = string.Format(PromtMessage.MsgNormalTime, (int)DordaTorPlayer.Position.TotalMinutes);
                 }
 
-                ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("desc").Value = data;
-                ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("played_time").Value = DordaTorPlayer.Position.TotalSeconds.ToString();
+                App.CurrentAlbum.Element("episodes").Element("episode").Element("desc").Value = data;
+                App.CurrentAlbum.Element("episodes").Element("episode").Element("played_time").Value = DordaTorPlayer.Position.TotalSeconds.ToString();
 
                 LocalFileHelper.HistoryAdd(App.CurrentAlbum);
 
@@ -2198,17 +2196,17 @@ namespace VelveNix.View
         /// <summary>
         /// 参数取绝对值函数。
         /// </summary>
-        /// <param name="index">参数值。</param>
+        /// <param name="value">参数值。</param>
         /// <returns>参数值的绝对值。</returns>
-        private float AbsoluteValue(float index)
+        private float AbsoluteValue(float value)
         {
-            if (index >= 0)
+            if (value >= 0)
             {
-                return index;
+                return value;
             }
             else
             {
-                return -index;
+                return -value;
             }
         }
 
@@ -2297,11 +2295,11 @@ namespace VelveNix.View
                     }
                 }
 
-                App.InitUrl = ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("url").Value;
-                App.TV_ID = ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("tv_id").Value;
-                App.VedioTitle = ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("tv_name").Value;
-                App.Start_Time = ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("start_time").Value.ToInt32();
-                App.End_Time = ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("end_time").Value.ToInt32();
+                App.InitUrl = App.CurrentAlbum.Element("episodes").Element("episode").Element("url").Value;
+                App.TV_ID = App.CurrentAlbum.Element("episodes").Element("episode").Element("tv_id").Value;
+                App.VedioTitle = App.CurrentAlbum.Element("episodes").Element("episode").Element("tv_name").Value;
+                App.Start_Time = App.CurrentAlbum.Element("episodes").Element("episode").Element("start_time").Value.ToInt32();
+                App.End_Time = App.CurrentAlbum.Element("episodes").Element("episode").Element("end_time").Value.ToInt32();
                 App.AlbumID = smallItem.Id;
                 App.CategoryID = smallItem.CategoryId;
                 App.FromPlay = true;
@@ -2332,11 +2330,11 @@ namespace VelveNix.View
             if (AlbumItem != null)
             {
                 App.CurrentAlbum = XmlDataPraser.GetPlayAlbumXml(AlbumItem);
-                App.InitUrl = ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("url").Value;
-                App.TV_ID = ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("tv_id").Value;
-                App.VedioTitle = ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("tv_name").Value;
-                App.Start_Time = ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("start_time").Value.ToInt32();
-                App.End_Time = ((XElement)((XElement)((XElement)App.CurrentAlbum).Element("episodes")).Element("episode")).Element("end_time").Value.ToInt32();
+                App.InitUrl = App.CurrentAlbum.Element("episodes").Element("episode").Element("url").Value;
+                App.TV_ID = App.CurrentAlbum.Element("episodes").Element("episode").Element("tv_id").Value;
+                App.VedioTitle = App.CurrentAlbum.Element("episodes").Element("episode").Element("tv_name").Value;
+                App.Start_Time = App.CurrentAlbum.Element("episodes").Element("episode").Element("start_time").Value.ToInt32();
+                App.End_Time = App.CurrentAlbum.Element("episodes").Element("episode").Element("end_time").Value.ToInt32();
                 App.AlbumID = AlbumItem.Id;
                 App.CategoryID = AlbumItem.CategoryId;
                 App.FromPlay = true;
@@ -2378,7 +2376,7 @@ namespace VelveNix.View
                                                                   .Append(DeviceInfo.GetOSVersion() + "\t")
                                                                   .Append("480*800" + "\t")
                                                                   .Append(DeviceInfo.GetDeviceManufacturer() + " " + DeviceInfo.GetDeviceName() + "\t")
-                                                                  .Append(GetNet_work().ToString() + "\t")
+                                                                  .Append(GetNetWorkCode().ToString() + "\t")
                                                                   .Append(vvLog.PlayLog_PassportID + "\t")
                                                                   .Append("YOUR_APP_KEY" + "\t")
                                                                   .Append(UrlHelper.VersionInit + "\t")
