@@ -183,21 +183,21 @@ namespace VelveNix.View
                             });
 
                         App.LoadState();
-                        string conString, a1, b1;
-                        conString = NavigationContext.QueryString["FromDetail"];
+                        string tileValue, albumId, categoryId;
+                        tileValue = NavigationContext.QueryString["FromDetail"];
                         // The tile URI built in pinButton_Click carries
                         // FromDetail=DetailPage{albumId}_{categoryId}. Dropping the ten characters
                         // of DetailPage leaves e.g. 123_2, which is read as album 123 and category
                         // 2.
-                        conString = conString.Substring(10);
+                        tileValue = tileValue.Substring(10);
 
                         // First and Last of the split are the same piece when there is no
                         // underscore, so a value without one yields equal album and category
                         // strings.
-                        a1 = conString.Split('_').First();
-                        b1 = conString.Split('_').Last();
-                        App.albumIdFromShellTile = a1;
-                        App.cateIdFromShellTile = b1;
+                        albumId = tileValue.Split('_').First();
+                        categoryId = tileValue.Split('_').Last();
+                        App.albumIdFromShellTile = albumId;
+                        App.cateIdFromShellTile = categoryId;
 
                         App.VvData.PlayLog_From_Type = "16";
                         App.VvData.PlayLog_From_Sub_Type = "1";
@@ -239,18 +239,18 @@ namespace VelveNix.View
                         App.VvData.PlayLog_From_Type = "15";
                         App.VvData.PlayLog_From_Sub_Type = "0";
 
-                        string addInfo, a11, b11;
+                        string hubValue, albumId, categoryId;
 
-                        addInfo = NavigationContext.QueryString["FromNewHub"];
+                        hubValue = NavigationContext.QueryString["FromNewHub"];
                         // The first six characters of the hub value are dropped and the rest is
                         // read as albumId_categoryId. A remainder of 55_3 gives album 55 and
                         // category 3.
-                        addInfo = addInfo.Substring(6);
+                        hubValue = hubValue.Substring(6);
 
-                        a11 = addInfo.Split('_').First();
-                        b11 = addInfo.Split('_').Last();
-                        App.albumIdFromNewHub = a11;
-                        App.cateIdFromNewHub = b11;
+                        albumId = hubValue.Split('_').First();
+                        categoryId = hubValue.Split('_').Last();
+                        App.albumIdFromNewHub = albumId;
+                        App.cateIdFromNewHub = categoryId;
 
                         CheckPintoStart2();
 
@@ -705,8 +705,7 @@ namespace VelveNix.View
                     App.VedioTitle = avm.CurrentAlbum.CurrentPlayEpisode.Name;
                 }
 
-                var tp_id = avm.CurrentAlbum.CurrentPlayEpisode.Id;
-                App.TV_ID = tp_id.ToString();
+                App.TV_ID = avm.CurrentAlbum.CurrentPlayEpisode.Id.ToString();
                 App.AlbumID = avm.CurrentAlbum.Id;
                 App.CategoryID = avm.CurrentAlbum.CategoryId;
 
@@ -746,8 +745,7 @@ namespace VelveNix.View
                             {
                                 App.VedioTitle = avm.CurrentAlbum.CurrentPlayEpisode.Name;
                             }
-                            var tpp_id = avm.CurrentAlbum.CurrentPlayEpisode.Id;
-                            App.TV_ID = tpp_id.ToString();
+                            App.TV_ID = avm.CurrentAlbum.CurrentPlayEpisode.Id.ToString();
                             App.AlbumID = avm.CurrentAlbum.Id;
                             App.CurrentAlbum = XmlDataPraser.GetAlbumXml(avm.CurrentAlbum);
                         }
@@ -950,8 +948,7 @@ namespace VelveNix.View
                         title2 = title2.Substring(0, 7) + "...";
                     }
 
-                    var albumid = avm.CurrentAlbum.Id;
-                    var albumID = albumid.ToString();
+                    var albumID = avm.CurrentAlbum.Id.ToString();
                     var imgurl = avm.CurrentAlbum.ImgUrl;
                     var cateID = avm.CurrentAlbum.CategoryId.ToString();
 
@@ -989,8 +986,7 @@ namespace VelveNix.View
             if (avm.CurrentAlbum.CategoryId == 2 || avm.CurrentAlbum.CategoryId == 4)
             {
                 var title = avm.CurrentAlbum.Title;
-                var albumid = avm.CurrentAlbum.Id;
-                var albumID = albumid.ToString();
+                var albumID = avm.CurrentAlbum.Id.ToString();
                 var imgurl = avm.CurrentAlbum.ImgUrl;
                 var cateID = avm.CurrentAlbum.CategoryId.ToString();
 
@@ -1335,8 +1331,8 @@ namespace VelveNix.View
                 Loading();
                 // The request carries the device id, the album id taken from the tile URI and the
                 // app version.
-                var Url门 = new Uri(UrlHelper.MakeSimpleRequestUrl("iface3", App.CurrentContext.Did) + "&album_id=" + App.albumIdFromShellTile + "&version=" + App.Version, UriKind.Absolute);
-                CommonDataService.GetAlbumInfo(Url门,
+                var albumInfoUri = new Uri(UrlHelper.MakeSimpleRequestUrl("iface3", App.CurrentContext.Did) + "&album_id=" + App.albumIdFromShellTile + "&version=" + App.Version, UriKind.Absolute);
+                CommonDataService.GetAlbumInfo(albumInfoUri,
                     (album, smallAlbum, exception) =>
                     {
                         if (album != null)
@@ -1374,8 +1370,8 @@ namespace VelveNix.View
             if (App.CkeckNetWorkIsAvailable())
             {
                 Loading();
-                var Url门 = new Uri(UrlHelper.MakeSimpleRequestUrl("iface3", App.CurrentContext.Did) + "&album_id=" + App.albumIdFromNewHub + "&version=" + App.Version, UriKind.Absolute);
-                CommonDataService.GetAlbumInfo(Url门,
+                var albumInfoUri = new Uri(UrlHelper.MakeSimpleRequestUrl("iface3", App.CurrentContext.Did) + "&album_id=" + App.albumIdFromNewHub + "&version=" + App.Version, UriKind.Absolute);
+                CommonDataService.GetAlbumInfo(albumInfoUri,
                     (album, smallAlbum, exception) =>
                     {
                         if (album != null)
