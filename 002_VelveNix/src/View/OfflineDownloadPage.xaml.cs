@@ -138,18 +138,18 @@ namespace VelveNix.View
                     drm.ImgUrl = request.Tag.Split('_').ElementAt(1);//若直接从数据库中查询数据比较费事，这里就用缓存获取标题的方法，最费事的方式是在背景下载模块后台进行字段的写入
                 // Long division happens before the float conversion, so any total under 1024 bytes
                 // truncates to 0 KB.
-                float totalBytes = (request.TotalBytesToReceive / 1024);
-                float bytesReceived = (request.BytesReceived / 1024);
+                float totalKB = (request.TotalBytesToReceive / 1024);
+                float receivedKB = (request.BytesReceived / 1024);
 
 
                 // Guards the division below. With a zero total, no percentage is shown.
-                if (totalBytes == 0)//0和正无穷会报错
+                if (totalKB == 0)//0和正无穷会报错
                     drm.DownloadPercent = "";
                 else
                 {
                     // For example, 512 KB of 2048 KB gives "(25.00%)".
-                    float Mn = (bytesReceived / totalBytes) * 100f;
-                    var percent = Mn.ToString("#0.00");
+                    float percentDone = (receivedKB / totalKB) * 100f;
+                    var percent = percentDone.ToString("#0.00");
 
                     drm.DownloadPercent = "(" + percent + "%)";
 
@@ -190,11 +190,11 @@ namespace VelveNix.View
                     }
                 }
 
-                float totalBytesNew = (request.TotalBytesToReceive / 1024);
-                float bytesReceivedNew = (request.BytesReceived / 1024);
+                float totalKBNew = (request.TotalBytesToReceive / 1024);
+                float receivedKBNew = (request.BytesReceived / 1024);
                 // 230 is the pixel width of the progress track in the XAML, so half received gives
                 // 115.
-                drm.ProgressWidth = totalBytesNew == 0 ? "0" : ((int)((bytesReceivedNew / totalBytesNew) * 230f)).ToString();//显示进度条
+                drm.ProgressWidth = totalKBNew == 0 ? "0" : ((int)((receivedKBNew / totalKBNew) * 230f)).ToString();//显示进度条
                 // Matches on the enum name as text. Any status not listed shows as waiting.
                 switch (request.TransferStatus.ToString())
                 {
@@ -210,7 +210,7 @@ namespace VelveNix.View
                     case "Transferring":
                         // A transfer with no known size yet is shown as waiting, not as in
                         // progress.
-                        if (totalBytes == 0)
+                        if (totalKB == 0)
                         {
                             drm.DownloadStatus = "等待中";
                             break;
@@ -313,8 +313,8 @@ namespace VelveNix.View
                         // The last path segment is the file name, and the part before the first
                         // '.' is the tv id, e.g. "shared/transfers/12345.mp4" gives "12345.mp4"
                         // and 12345.
-                        string transferid = transfer.DownloadLocation.OriginalString.Split('/').Last();
-                        string transferFile = transfer.DownloadLocation.OriginalString;
+                        string transferFileName = transfer.DownloadLocation.OriginalString.Split('/').Last();
+                        string transferPath = transfer.DownloadLocation.OriginalString;
 
                         using (IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication())
                         {
@@ -325,23 +325,23 @@ namespace VelveNix.View
                                 isoStore.CreateDirectory(folder);
                             }
                             //移动文件到velvenixs文件夹
-                            if (isoStore.FileExists(folder + "/" + transferid))
+                            if (isoStore.FileExists(folder + "/" + transferFileName))
                             {
-                                isoStore.DeleteFile(transferFile);
+                                isoStore.DeleteFile(transferPath);
                             }
                             else
                             {
-                                isoStore.MoveFile(transfer.DownloadLocation.OriginalString, folder + "/" + transferid);
+                                isoStore.MoveFile(transfer.DownloadLocation.OriginalString, folder + "/" + transferFileName);
                             }
                         }
                         //读取单个Album
-                        XElement predata = BackgroundFileHelper.GetAlbumsFromTvid(Utility.ToInt32(transferid.Split('.').First()));
+                        XElement predata = BackgroundFileHelper.GetAlbumsFromTvid(Utility.ToInt32(transferFileName.Split('.').First()));
 
                         if (predata != null)
                         {
                             BackgroundFileHelper.DownloadAddAfterDownloaded(predata);
                             _offlineDownloadVM.GetDownloadedVideos();
-                            BackgroundFileHelper.DeleteBeforeDownload(Utility.ToInt32(transferid.Split('.').First()));
+                            BackgroundFileHelper.DeleteBeforeDownload(Utility.ToInt32(transferFileName.Split('.').First()));
                         }
                         //    download done 显示系统toast提示  
                         ToastPrompt   toast = new ToastPrompt();

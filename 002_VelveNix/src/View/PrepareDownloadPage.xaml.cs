@@ -34,7 +34,7 @@ namespace VelveNix.View
 
         /// <summary>
         /// Selected episodes are held in tap order. CheckDownloadButton_Click aliases this
-        /// collection as dm, so queued episodes are removed from it.
+        /// collection as pendingEpisodes, so queued episodes are removed from it.
         /// </summary>
         ObservableCollection<SmallEpisode> _downloadEpisodes = null;
 
@@ -141,10 +141,10 @@ namespace VelveNix.View
                     return;
                 }
 
-                dm = _downloadEpisodes;
+                pendingEpisodes = _downloadEpisodes;
                 // ListCount keeps the original selection size. DownloadVideo2 uses it to choose
                 // between showing a toast and going back.
-                ListCount = dm.Count(); 
+                ListCount = pendingEpisodes.Count(); 
 
                 // The platform allows an app at most five queued transfer requests, so with five
                 // queued nothing is started.
@@ -177,10 +177,10 @@ namespace VelveNix.View
 
         int DownloadCounts;
 
-        ObservableCollection<SmallEpisode> dm = null;
+        ObservableCollection<SmallEpisode> pendingEpisodes = null;
 
         /// <summary>
-        /// Episodes are queued one at a time from the head of dm. The next pass starts from the
+        /// Episodes are queued one at a time from the head of pendingEpisodes. The next pass starts from the
         /// GetUrl callback after the previous request has been added. With one episode left, it is
         /// queued and the page goes back. Example with 3 already queued and 4 selected: episodes 1
         /// and 2 are queued, then the count reaches 5 on the third pass. The page then goes back
@@ -191,14 +191,14 @@ namespace VelveNix.View
             // DownloadCounts is reset to the remaining count on every pass. With 3 selected it
             // goes 3, 2, 1, and the callback for the last one brings it to 0, which stops the
             // chain.
-            DownloadCounts = dm.Count(); 
+            DownloadCounts = pendingEpisodes.Count(); 
 
-            if (dm.Count() == 0)
+            if (pendingEpisodes.Count() == 0)
             {
                 App.isBackFromDownloadPage = true;
                 NavigationService.GoBack();
             }
-            else if (dm.Count() == 1)
+            else if (pendingEpisodes.Count() == 1)
             {
                 //use count to check data大于等于5
                 if (BackgroundTransferService.Requests.Count() >= 5)
@@ -222,7 +222,7 @@ namespace VelveNix.View
                 }
                 else
                 {
-                    DownloadVideoOne(dm.First());
+                    DownloadVideoOne(pendingEpisodes.First());
                     App.isBackFromDownloadPage = true;
                     NavigationService.GoBack();
                 }
@@ -240,7 +240,7 @@ namespace VelveNix.View
                 }
                 else
                 {
-                    DownloadVideoOne(dm.First());
+                    DownloadVideoOne(pendingEpisodes.First());
                 }
             }
         }
@@ -252,20 +252,20 @@ namespace VelveNix.View
             App.CurrentAlbum = XmlDataPraser.GetAlbumXml2(avm.CurrentAlbum, episode);
             BackgroundFileHelper.DownloadAdd(App.CurrentAlbum);
 
-            IsolatedStorageFile File = IsolatedStorageFile.GetUserStoreForApplication();
+            IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication();
             try
             {
                 // Background transfers must save under /shared/transfers, so the directory has to
                 // exist before a request points there.
-                if (!File.DirectoryExists("/shared/transfers"))
+                if (!isoStore.DirectoryExists("/shared/transfers"))
                 {
-                    File.CreateDirectory("/shared/transfers");
+                    isoStore.CreateDirectory("/shared/transfers");
                 }
             }
             finally
             {
-                if (File != null)
-                    File.Dispose();
+                if (isoStore != null)
+                    isoStore.Dispose();
             }
 
             if (getVideoUrl == null)
@@ -283,7 +283,7 @@ namespace VelveNix.View
                     DownloadCounts--;
                     if (DownloadCounts != 0)
                     {
-                        dm.RemoveAt(0);
+                        pendingEpisodes.RemoveAt(0);
                         DownloadVideo2();
                     }
                     return;
@@ -296,14 +296,14 @@ namespace VelveNix.View
                 // query removed. For example ".../clip.v2.mp4?k=1" gives "clip.v2.mp4" and then
                 // ".mp4", so episode 1234 becomes "1234.mp4". If there is no dot, the whole
                 // segment is used as the extension.
-                string subStr1 = url.Substring(url.LastIndexOf("/") + 1);
-                List<string> subStr11 = subStr1.Split('?').ToList();
+                string lastSegment = url.Substring(url.LastIndexOf("/") + 1);
+                List<string> queryParts = lastSegment.Split('?').ToList();
 
-                string subStr11First = subStr11.First();
-                List<string> subStr12 = subStr11First.Split('.').ToList();
+                string pathPart = queryParts.First();
+                List<string> nameParts = pathPart.Split('.').ToList();
 
-                string subStr12Last = subStr12.Last();
-                string fileType = "." + subStr12Last;
+                string extension = nameParts.Last();
+                string fileType = "." + extension;
 
                 string fileName = episode.Id.ToString() + fileType;
 
@@ -317,7 +317,7 @@ namespace VelveNix.View
 
                 try
                 {
-                    int arr = BackgroundTransferService.Requests.Count();
+                    int requestCount = BackgroundTransferService.Requests.Count();
                     BackgroundTransferService.Add(request);
 
                     // The download count is written only after Add succeeds.
@@ -325,7 +325,7 @@ namespace VelveNix.View
                     DownloadCounts--;
                     if (DownloadCounts != 0)
                     {
-                        dm.RemoveAt(0);
+                        pendingEpisodes.RemoveAt(0);
                         DownloadVideo2();
                     }
                 }
@@ -338,7 +338,7 @@ namespace VelveNix.View
                     DownloadCounts--;
                     if (DownloadCounts != 0)
                     {
-                        dm.RemoveAt(0);
+                        pendingEpisodes.RemoveAt(0);
                         DownloadVideo2();
                     }
                 }

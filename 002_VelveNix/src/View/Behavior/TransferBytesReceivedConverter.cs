@@ -30,25 +30,25 @@ namespace VelveNix.View.Behavior
             else
             {
                 //小于1MB
-                int kuocun = byteVal / 1024;
+                int sizeInKB = byteVal / 1024;
                 // Only whole kilobytes from 1 to 1023 show as KB. Fewer than 1024 bytes give 0 and
                 // take the other branch.
-                if (kuocun > 0 && kuocun < 1024)
+                if (sizeInKB > 0 && sizeInKB < 1024)
                 {
-                    returnVal = kuocun.ToString() + "KB";
+                    returnVal = sizeInKB.ToString() + "KB";
                 }
                 else
                 {
-                    double mb = byteVal / 1024d;
+                    double sizeInKBDouble = byteVal / 1024d;
                     //大于1MB
-                    decimal gb = (decimal)(mb / 1024d);
+                    decimal sizeInMB = (decimal)(sizeInKBDouble / 1024d);
                     // Cuts to two decimals without rounding: "1.23456" becomes "1.23". If the text
                     // holds no '.', the whole string is used.
-                    int index = gb.ToString().IndexOf('.');
-                    if (index < 0 || index + 3 > gb.ToString().Length)
-                        returnVal = gb.ToString() + "MB";
+                    int index = sizeInMB.ToString().IndexOf('.');
+                    if (index < 0 || index + 3 > sizeInMB.ToString().Length)
+                        returnVal = sizeInMB.ToString() + "MB";
                     else
-                        returnVal = gb.ToString().Substring(0, index + 3) + "MB";
+                        returnVal = sizeInMB.ToString().Substring(0, index + 3) + "MB";
                 }
 
             }
