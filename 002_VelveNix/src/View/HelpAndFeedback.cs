@@ -165,11 +165,11 @@ namespace VelveNix.View
             //获取反馈类型
             feed.FeedType = this.feedBackVM.FeedTypes.Where(item => item.IsChecked).Single().Id;
             //获取反馈信息
-            feed.FeedBackMessage = this.txtMsg.Text.ToString();
+            feed.FeedBackMessage = this.txtMsg.Text;
             //获取email
-            feed.Email = this.txtEmail.Text.ToString();
+            feed.Email = this.txtEmail.Text;
             //获取电话
-            feed.CellPhone = this.txtCellPhone.Text.ToString();
+            feed.CellPhone = this.txtCellPhone.Text;
             //提交信息
             this.Dispatcher.BeginInvoke(() =>
             {

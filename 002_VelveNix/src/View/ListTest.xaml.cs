@@ -95,10 +95,10 @@ namespace VelveNix.View
                 if (App.CkeckNetWorkIsAvailable())
                 {
                     App.isFromListShellTile = true;
-                    string tiletile = NavigationContext.QueryString["FromChannel"];
+                    string fromChannelValue = NavigationContext.QueryString["FromChannel"];
                     // The query value must be at least seven characters long. The channel id is
                     // the text after the first seven characters.
-                    App.channelIdFromShellTile = Utility.ToInt32(tiletile.Substring(7));
+                    App.channelIdFromShellTile = Utility.ToInt32(fromChannelValue.Substring(7));
                     // Only the request is needed here; its result and error are ignored.
                     CommonDataService.GetApplicationVersionInfo(new Uri(UrlHelper.MakeInitAppUrl(App.NetWorkType)),
               (appVersion, exception) =>
@@ -120,7 +120,7 @@ namespace VelveNix.View
                     if (_albumCollectionVM.CurrentChannelCategory == null)
                     {
                         Channel channel = new Channel();
-                        channel.Id = Utility.ToInt32(tiletile.Substring(7));
+                        channel.Id = Utility.ToInt32(fromChannelValue.Substring(7));
                         channel.Name = ChannelIdConvertName(channel.Id);
                         _albumCollectionVM.CurrentChannelCategory = channel;
                     }
@@ -501,7 +501,7 @@ namespace VelveNix.View
             if (Delay.LowProfileImageLoader.IsImageCached(new Uri(imgurl)))
             {
                 Stream stream = Delay.LowProfileImageLoader.LoadCachedImage(new Uri(imgurl));
-                WriteableBitmap bitmapImage = new WriteableBitmap((int)120, (int)160);
+                WriteableBitmap bitmapImage = new WriteableBitmap(120, 160);
                 bitmapImage.SetSource(stream);
                 stream.Dispose();
                 // Images used by tiles through an isostore URI must be under Shared/ShellContent.
@@ -518,7 +518,7 @@ namespace VelveNix.View
                     using (var stream1 = storage.OpenFile(x, FileMode.OpenOrCreate))
                     {
                         // Saves a 120×160 JPEG at quality 100, matching the bitmap size above.
-                        bitmapImage.SaveJpeg(stream1, (int)120, (int)160, 0, 100);
+                        bitmapImage.SaveJpeg(stream1, 120, 160, 0, 100);
                     }
                 }
                 return "IsoStore:/" + x;
@@ -543,7 +543,7 @@ namespace VelveNix.View
                 ListBoxItem SelectedElemet = mylist.ItemContainerGenerator.ContainerFromItem((sender as Microsoft.Phone.Controls.MenuItem).DataContext) as ListBoxItem;
 
 
-                string somestr = (SelectedElemet.Content as SmallAlbum).Title;
+                string fullTitle = (SelectedElemet.Content as SmallAlbum).Title;
                 string title = (SelectedElemet.Content as SmallAlbum).Title;
                 // The tile title is cut to seven characters plus "...". For example, a
                 // 10-character title becomes its first 7 characters followed by "...".
@@ -564,7 +564,7 @@ namespace VelveNix.View
                 {
                     var tile = new StandardTileData
                     {
-                        BackgroundImage = new Uri(CreateBackground(ImgUrl, somestr)),
+                        BackgroundImage = new Uri(CreateBackground(ImgUrl, fullTitle)),
                         Title = title,
                         Count = 0,
                         BackTitle = "",

@@ -248,15 +248,15 @@ namespace VelveNix.View
             // bar stays hidden.
             if (this.noRecords.Visibility == System.Windows.Visibility.Collapsed)
             {
-                ApplicationBarIconButton iconbutton_shoucangpage = new ApplicationBarIconButton();
-                iconbutton_shoucangpage.IconUri = new Uri("/icons/dordator.edit.png", UriKind.Relative);
-                iconbutton_shoucangpage.Text = "编辑";
-                if (!ApplicationBar.Buttons.Contains(iconbutton_shoucangpage))
+                ApplicationBarIconButton editButton = new ApplicationBarIconButton();
+                editButton.IconUri = new Uri("/icons/dordator.edit.png", UriKind.Relative);
+                editButton.Text = "编辑";
+                if (!ApplicationBar.Buttons.Contains(editButton))
                 {
-                    ApplicationBar.Buttons.Add(iconbutton_shoucangpage);
-                    iconbutton_shoucangpage.Click += EditHistory;
+                    ApplicationBar.Buttons.Add(editButton);
+                    editButton.Click += EditHistory;
                 }
-                iconbutton_shoucangpage.IsEnabled = true;
+                editButton.IsEnabled = true;
             }
             else
             {

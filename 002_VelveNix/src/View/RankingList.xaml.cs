@@ -67,12 +67,12 @@ namespace VelveNix.View
                 string strValue = NavigationContext.QueryString["FromRank"];
                 // The FromRank value carries a four-character prefix before the category id, so it
                 // must be at least four characters long or Substring throws. With "10" after the
-                // prefix, pivotIndex is 10 and tab 5 is selected.
-                int pivotIndex = Utility.ToInt32(strValue.Substring(4));
+                // prefix, categoryId is 10 and tab 5 is selected.
+                int categoryId = Utility.ToInt32(strValue.Substring(4));
                 // This maps server category ids to tab positions. It must match the ids passed to
                 // OnGetCategorySmallAlbums in pivotRank_SelectionChanged. An unknown id leaves the
                 // current tab unchanged.
-                switch (pivotIndex) 
+                switch (categoryId) 
                 { 
                     case 7:
                         pivotRank.SelectedIndex = 0;
