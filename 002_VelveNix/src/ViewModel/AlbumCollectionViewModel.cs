@@ -490,7 +490,7 @@ namespace VelveNix.ViewModel
             if (sortTypeId != null && sortTypeId is int)
             {
                 int sortId = (int)sortTypeId;
-                string para = "category_id=" + CurrentChannelCategory.Id + "&page_number=" + PageNumber + "&page_size=" + PageSize + "&sort=" + sortId + "";
+                string para = "category_id=" + CurrentChannelCategory.Id + "&page_number=" + PageNumber + "&page_size=" + PageSize + "&sort=" + sortId;
                 string url = UrlHelper.MakeRequestUrl("iface10", para, App.CurrentContext.Did);
                 var url1 = new Uri(url);
                 CommonDataService.GetChannelAlbumCollection(url1, (albumPage, exception) =>
@@ -586,7 +586,7 @@ namespace VelveNix.ViewModel
                     if (CurrentChannelCategory != null)
                     {
                         int sortId = (int)sortTypeId;
-                        string para = "category_id=" + CurrentChannelCategory.Id + "&page_number=" + PageNumber + "&page_size=" + PageSize + "&sort=" + sortId + "";
+                        string para = "category_id=" + CurrentChannelCategory.Id + "&page_number=" + PageNumber + "&page_size=" + PageSize + "&sort=" + sortId;
                         string url = UrlHelper.MakeRequestUrl("iface10", para, App.CurrentContext.Did);
                         var url1 = new Uri(url);
                         CommonDataService.GetChannelAlbumCollection(url1, (albumPage, exception) =>
