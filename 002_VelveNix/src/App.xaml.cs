@@ -236,7 +236,6 @@ namespace VelveNix
                 }
                 catch (Exception ex)
                 {
-                    ex.Message.ToString();
                 }
                 if(AppAlbums != null)
                 {
@@ -288,7 +287,7 @@ namespace VelveNix
                 {
                     using (StreamReader sr = new StreamReader(responseStream))
                     {
-                        string str = sr.ReadToEnd();
+                        sr.ReadToEnd();
                     }
                 }
             }

@@ -76,7 +76,7 @@ namespace VelveNix
             AlbumCollectionVM = Application.Current.Resources["AlbumCollectionViewModelDataSource"] as VelveNix.ViewModel.AlbumCollectionViewModel;
             RankCollectionVM = Application.Current.Resources["RankCollectionViewModelDataSource"] as VelveNix.ViewModel.RankCollectionViewModel;
             TiltEffect.TiltableItems.Add(typeof(ContentControl));
-            this.ShowFirstDoSomething();
+            this.InitFirstRun();
 
             if (!TryFindChannel())
             {
@@ -127,8 +127,7 @@ namespace VelveNix
         private void wbFly_ScriptNotify(object sender, NotifyEventArgs e)
         {
             
-            string s = e.Value;
-            DeviceInfo.UserAgent = s;
+            DeviceInfo.UserAgent = e.Value;
         }
 
         protected override void OnGotFocus(RoutedEventArgs e)
@@ -656,7 +655,7 @@ namespace VelveNix
                     {
                         // A respcode of "0" in the header marks a good reply. Any other code
                         // leaves the list untouched.
-                        if (XmlDataPraser.GetHeaderNode(xDoc).Element("respcode").Value == "0")
+                        if (XmlDataPraser.GetHeaderNode(xDoc).Element("respcode").Value == ResponseCode.Success)
                         {
                             ObservableCollection<EasyRankModel> easyRanks = new ObservableCollection<EasyRankModel>();
                             IEnumerable<XElement> items = XmlDataPraser.GetResultNode(xDoc).Elements("category");
@@ -958,7 +957,7 @@ namespace VelveNix
             }
         }
 
-        private void ShowFirstDoSomething()
+        private void InitFirstRun()
         {
             // Stored reminder strings are mapped to NetworkHelper constants. Any other value
             // leaves the current setting as it is.
@@ -989,7 +988,7 @@ namespace VelveNix
         {
             // ActiveTiles always contains the primary tile. The lookup below finds a secondary
             // tile pointing at MainPage.
-            var fistFile = ShellTile.ActiveTiles.First();
+            var primaryTile = ShellTile.ActiveTiles.First();
             var tile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains("MainPage"));
             // The pin offer only appears when no MainPage tile exists, so it is never created
             // twice.
@@ -1015,8 +1014,8 @@ namespace VelveNix
             string latestVersion = App.LatestVersion;
             // Compared part by part as numbers, so 1.10 is later than 1.9.
             Version current, latest;
-            var strn = Version.TryParse(currentVersion, out current) && Version.TryParse(latestVersion, out latest) ? current.CompareTo(latest) : string.Compare(currentVersion, latestVersion);
-            if (strn == -1)
+            var comparison = Version.TryParse(currentVersion, out current) && Version.TryParse(latestVersion, out latest) ? current.CompareTo(latest) : string.Compare(currentVersion, latestVersion);
+            if (comparison == -1)
             {
                 var result = MessageBox.Show(PromtMessage.MsgLatestVersion, PromtMessage.MsgLatestVersionHint, MessageBoxButton.OKCancel);
                 if (result == MessageBoxResult.OK)
@@ -1082,8 +1081,7 @@ namespace VelveNix
                 // skipped without a marker, so it is tried again next time.
                 if (App.imgStr != null && App.imgStr.Length < 76800)
                 {
-                    string value = id;
-                    value = value + "_" + cateId;
+                    string value = id + "_" + cateId;
 
                     MediaHistoryItem item = new MediaHistoryItem();
 
@@ -1128,7 +1126,7 @@ namespace VelveNix
         {
             // The image URL is turned into a path under ImagesInNewHub, and that directory's
             // existence serves as the "already added" flag.
-            string Cache_uri = System.IO.Path.Combine("ImagesInNewHub", LowProfileImageLoader.GetParsePath(uri.ToString()));
+            string Cache_uri = System.IO.Path.Combine("ImagesInNewHub", LowProfileImageLoader.GetParsePath(uri));
             using (IsolatedStorageFile _myIsoStore = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 if (_myIsoStore.DirectoryExists(Cache_uri))
@@ -1142,7 +1140,7 @@ namespace VelveNix
 
         void UriNewHubAdd(string uri)
         {
-            string CachedImageName = System.IO.Path.Combine("ImagesInNewHub", LowProfileImageLoader.GetParsePath(uri.ToString()));
+            string CachedImageName = System.IO.Path.Combine("ImagesInNewHub", LowProfileImageLoader.GetParsePath(uri));
             using (IsolatedStorageFile _myIsoStore = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 try
@@ -1220,7 +1218,7 @@ namespace VelveNix
             ListBoxItem item = this.lbRanks.ItemContainerGenerator.ContainerFromItem((sender as MenuItem).DataContext) as ListBoxItem;
             int index = this._mainVM.EasyRanks.IndexOf(item.Content as EasyRankModel);
             string ModelName = (item.Content as EasyRankModel).Category_title;
-            string ModelId = (item.Content as EasyRankModel).Category_id.ToString();
+            string ModelId = (item.Content as EasyRankModel).Category_id;
             string containerString = "FromRank=Rank" + ModelId;
             // Rank tiles use the same end-of-URI match with "FromRank=Rank<id>", and
             // CheckRankPintoStart depends on it.
@@ -1275,7 +1273,7 @@ namespace VelveNix
             int count = this._mainVM.EasyRanks.Count;
             for (int i = 0; i < count; i++)
             {
-                string channelId = this._mainVM.EasyRanks[i].Category_id.ToString();
+                string channelId = this._mainVM.EasyRanks[i].Category_id;
                 string containerString = "FromRank=Rank" + channelId;
                 ShellTile tile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().EndsWith(containerString));
 

@@ -12,7 +12,7 @@ namespace VelveNix.Helper
         /// <summary>
         /// Resets the reminder to EveryTime.
         /// </summary>
-        public static void IsNoNotifyNetworkType()
+        public static void ResetNotifyRemindType()
         {
             UpdateNotifyRemindType(NetworkHelper.Remind_EveryTime);
         }
@@ -71,7 +71,7 @@ namespace VelveNix.Helper
                 var remindInfoNode = node.Element("RemindInfo");
                 if (remindInfoNode == null)
                 {
-                    IsNoNotifyNetworkType();
+                    ResetNotifyRemindType();
                     return true;
                 }
                 var remindTypeNode = remindInfoNode.Element("RemindType");

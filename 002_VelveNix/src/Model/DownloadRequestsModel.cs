@@ -122,8 +122,8 @@ namespace VelveNix.Model
                     this.NotifyPropertyChanged("DownloadPercent");
                     return;
                 }
-                string realTotalSize = (reveievedSize / totalSize * 100).ToString("#0.00");
-                this._downloadPercent = "(" + realTotalSize + "%)";
+                string percent = (reveievedSize / totalSize * 100).ToString("#0.00");
+                this._downloadPercent = "(" + percent + "%)";
                 this.NotifyPropertyChanged("DownloadPercent");
             }
         }

@@ -1534,7 +1534,7 @@ namespace VelveNix.View
                 {
                     XmlReader reader = XmlReader.Create(streamResult);
                     XDocument xdoc = XDocument.Load(reader);
-                    if (XmlDataPraser.GetHeaderNode(xdoc).Element("respcode").Value == "0")
+                    if (XmlDataPraser.GetHeaderNode(xdoc).Element("respcode").Value == ResponseCode.Success)
                     {
                         // Empty values do not overwrite a key or secret held from an earlier
                         // fetch.
@@ -1613,7 +1613,7 @@ namespace VelveNix.View
                 {
                     XmlReader reader = XmlReader.Create(streamResult);
                     XDocument xdoc = XDocument.Load(reader);
-                    if (XmlDataPraser.GetHeaderNode(xdoc).Element("respcode").Value == "0")
+                    if (XmlDataPraser.GetHeaderNode(xdoc).Element("respcode").Value == ResponseCode.Success)
                     {
                         // A non-zero respcode still composes the mail, only with an empty link; a
                         // failed request composes nothing.
